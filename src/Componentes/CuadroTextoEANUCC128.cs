@@ -1,0 +1,71 @@
+namespace Dalrazo.Rf.Componentes
+{
+   using System;
+   using System.ComponentModel;
+   using System.Linq;
+
+   using GL = Dalrazo.Rf.Componentes.WinForms.FormatoGS1_128;
+   using WF = System.Windows.Forms;
+
+   /// <summary>
+   /// Cuadro de texto destinado a la entrada de EANUCC-128
+   /// </summary>
+   public class CuadroTextoEANUCC128 : Dalrazo.Windows.Forms.CuadroTexto
+   {
+      [DefaultValue(false)]
+      public bool NormaEANUCC128 { get; set; }
+
+      public CuadroTextoEANUCC128()
+      {
+         this.NormaEANUCC128 = false;
+      }
+
+      protected override void OnValidating(CancelEventArgs e)
+      {
+         base.OnValidating(e);
+      }
+
+      protected override void OnValidated(EventArgs e)
+      {
+         base.OnValidated(e);
+
+         IdentificadorAplicacion[] idAplicacion = this.ObtenerIdentificadores();
+      }
+
+      protected override void OnKeyPress(WF.KeyPressEventArgs e)
+      {
+         base.OnKeyPress(e);
+
+         // With NormaEANUCC128 on, the GS1 separator 0x1D is replaced by a visible '¬'.
+         if (NormaEANUCC128 && (e.KeyChar == 0X1D))
+         {
+            e.Handled = true;
+            this.SelectedText = "¬";
+         }
+      }
+
+      /// <summary>
+      /// Obtiene los identificadores del código GS1-128 (UCC/EAN).
+      /// </summary>
+      public IdentificadorAplicacion[] ObtenerIdentificadores()
+      {
+         // '¬' is turned back into 0x1D before parsing, so typed and keyed separators parse the
+         // same way.
+         string codigo = this.Text.Replace('¬', '\u001D');
+
+         IdentificadorAplicacion[] ids;
+
+         try
+         {
+            ids = GL.ObtenerIdentificadores(codigo).Select(p_identificador => new IdentificadorAplicacion(p_identificador.Clave, p_identificador.Valor)).ToArray();
+         }
+         catch
+         {
+            // Any parsing error gives null, not an empty array.
+            ids = null;
+         }
+
+         return ids;
+      }
+   }
+}

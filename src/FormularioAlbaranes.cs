@@ -1,0 +1,85 @@
+using Dalrazo.Windows.Forms;
+using System.Windows.Forms;
+
+namespace Dalrazo.Rf
+{
+    /// <summary>
+    /// Formulario de selección de albarán
+    /// </summary>
+    public partial class FormularioAlbaranes : FormularioBase
+    {
+        /// <summary>
+        /// Albaranes
+        /// </summary>
+        private AlbaranPed[] albaranesPed;
+
+        private FormularioAlbaranes(AlbaranPed[] albaranes, bool permitirNuevo, DialogResult resultadoNuevo)
+            : base(null)
+        {
+            InitializeComponent();
+            botonNuevo.Visible = permitirNuevo;
+            // The caller decides which result "Nuevo" closes the dialog with.
+            botonNuevo.DialogResult = resultadoNuevo;
+            albaranBindingSource.DataSource = albaranes;
+            albaranesPed = albaranes;
+        }
+
+        /// <summary>
+        /// Selección de albaranes.
+        /// </summary>
+        /// <param name="albaranes">albaranes para ofrecer.</param>
+        /// <param name="albaran">albaran seleccionado.</param>
+        /// <returns>resultado de la selección.</returns>
+        public static DialogResult Abrir(AlbaranPed[] albaranes, out AlbaranPed albaran)
+        {
+            return Abrir(true, albaranes, out albaran);
+        }
+
+        /// <summary>
+        /// Selección de albaranes.
+        /// </summary>
+        /// <param name="permitirNuevo">Si se permite elegir nuevo.</param>
+        /// <param name="albaranes">albaranes para ofrecer.</param>
+        /// <param name="albaran">albaran seleccionado.</param>
+        /// <returns>resultado de la selección.</returns>
+        public static DialogResult Abrir(bool permitirNuevo, AlbaranPed[] albaranes, out AlbaranPed albaran)
+        {
+            // With Cancel as the "Nuevo" result, choosing Nuevo cannot be told apart from
+            // cancelling.
+            return Abrir(permitirNuevo, DialogResult.Cancel, albaranes, out albaran);
+        }
+
+        /// <summary>
+        /// Selección de albaranes.
+        /// </summary>
+        /// <param name="permitirNuevo">Si se permite elegir nuevo.</param>
+        /// <param name="resultadoNuevo">Resultado para elegir nuevo.</param>
+        /// <param name="albaranes">albaranes para ofrecer.</param>
+        /// <param name="albaran">albaran seleccionado.</param>
+        /// <returns>resultado de la selección.</returns>
+        public static DialogResult Abrir(bool permitirNuevo, DialogResult resultadoNuevo, AlbaranPed[] albaranes, out AlbaranPed albaran)
+        {
+            // Null is rejected before the form is created. An empty array is allowed.
+            if (albaranes == null) throw new System.ArgumentNullException("albaranes");
+            using (FormularioAlbaranes f = new FormularioAlbaranes(albaranes, permitirNuevo, resultadoNuevo))
+            {
+                DialogResult r = f.ShowDialog();
+                // The selection is read only on OK. With an empty list, Current is null, so
+                // albaran is null even on OK.
+                if (r == DialogResult.OK)
+                    albaran = (AlbaranPed)f.albaranBindingSource.Current;
+                else
+                    albaran = null;
+                return r;
+            }
+        }
+
+        private void tabla_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            // RowIndex -1 is the header row, which is ignored. Setting DialogResult closes the
+            // modal form with the double-clicked row as Current.
+            if (e.RowIndex > -1)
+                DialogResult = DialogResult.OK;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalrazo.Rf
+{
+    public interface IClienteFormularioSeleccion
+    {
+        int Codigo { get; }
+
+        string Nombre { get; }
+    }
+}

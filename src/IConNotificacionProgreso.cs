@@ -1,0 +1,7 @@
+namespace Dalrazo.Rf
+{
+    public interface IConNotificacionProgreso
+    {
+        void Informar(string mensaje);
+    }
+}

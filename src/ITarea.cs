@@ -1,0 +1,9 @@
+namespace Dalrazo.Rf
+{
+    public interface ITarea
+    {
+        void Ejecutar();
+
+        event DelegadoInformarProgreso InformarProgreso;
+    }
+}

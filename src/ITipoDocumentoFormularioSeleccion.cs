@@ -1,0 +1,9 @@
+namespace Dalrazo.Rf
+{
+    public interface ITipoDocumentoFormularioSeleccion
+    {
+        string Codigo { get; }
+
+        string Descripcion { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dalrazo.Rf
+{
+    public enum IconoCuadroMensaje
+    {
+        Ninguno,
+        Exclamacion
+    }
+}
