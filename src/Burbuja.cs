@@ -49,7 +49,7 @@ namespace Dalrazo.Rf
             // With an image, the bubble follows the fitted rectangle, so frame and picture share
             // the same bounds.
             if(imagen == null) target = ClientRectangle;
-            else target = Dalrazo.Drawing.EfectosImagen.CalcularMejorEncaje(ClientRectangle, imagen.Size);
+            else target = BestFit(ClientRectangle, imagen.Size);
 
             using(Bitmap bitmap = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
             {

@@ -124,7 +124,7 @@ namespace Dalrazo.Rf
             // 
             // albaranBindingSource
             // 
-            this.albaranBindingSource.DataSource = typeof(AlbaranPed);
+            this.albaranBindingSource.DataSource = typeof(IAlbaranFormularioSeleccion);
             // 
             // boton1
             // 

@@ -11,9 +11,9 @@ namespace Dalrazo.Rf
         /// <summary>
         /// Albaranes
         /// </summary>
-        private AlbaranPed[] albaranesPed;
+        private IAlbaranFormularioSeleccion[] albaranesPed;
 
-        private FormularioAlbaranes(AlbaranPed[] albaranes, bool permitirNuevo, DialogResult resultadoNuevo)
+        private FormularioAlbaranes(IAlbaranFormularioSeleccion[] albaranes, bool permitirNuevo, DialogResult resultadoNuevo)
             : base(null)
         {
             InitializeComponent();
@@ -30,7 +30,7 @@ namespace Dalrazo.Rf
         /// <param name="albaranes">albaranes para ofrecer.</param>
         /// <param name="albaran">albaran seleccionado.</param>
         /// <returns>resultado de la selección.</returns>
-        public static DialogResult Abrir(AlbaranPed[] albaranes, out AlbaranPed albaran)
+        public static DialogResult Abrir(IAlbaranFormularioSeleccion[] albaranes, out IAlbaranFormularioSeleccion albaran)
         {
             return Abrir(true, albaranes, out albaran);
         }
@@ -42,7 +42,7 @@ namespace Dalrazo.Rf
         /// <param name="albaranes">albaranes para ofrecer.</param>
         /// <param name="albaran">albaran seleccionado.</param>
         /// <returns>resultado de la selección.</returns>
-        public static DialogResult Abrir(bool permitirNuevo, AlbaranPed[] albaranes, out AlbaranPed albaran)
+        public static DialogResult Abrir(bool permitirNuevo, IAlbaranFormularioSeleccion[] albaranes, out IAlbaranFormularioSeleccion albaran)
         {
             // With Cancel as the "Nuevo" result, choosing Nuevo cannot be told apart from
             // cancelling.
@@ -57,7 +57,7 @@ namespace Dalrazo.Rf
         /// <param name="albaranes">albaranes para ofrecer.</param>
         /// <param name="albaran">albaran seleccionado.</param>
         /// <returns>resultado de la selección.</returns>
-        public static DialogResult Abrir(bool permitirNuevo, DialogResult resultadoNuevo, AlbaranPed[] albaranes, out AlbaranPed albaran)
+        public static DialogResult Abrir(bool permitirNuevo, DialogResult resultadoNuevo, IAlbaranFormularioSeleccion[] albaranes, out IAlbaranFormularioSeleccion albaran)
         {
             // Null is rejected before the form is created. An empty array is allowed.
             if (albaranes == null) throw new System.ArgumentNullException("albaranes");
@@ -67,7 +67,7 @@ namespace Dalrazo.Rf
                 // The selection is read only on OK. With an empty list, Current is null, so
                 // albaran is null even on OK.
                 if (r == DialogResult.OK)
-                    albaran = (AlbaranPed)f.albaranBindingSource.Current;
+                    albaran = (IAlbaranFormularioSeleccion)f.albaranBindingSource.Current;
                 else
                     albaran = null;
                 return r;

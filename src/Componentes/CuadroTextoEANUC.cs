@@ -1,14 +1,13 @@
-using Dalrazo.Rf.Componentes.WinForms;
 using System.Windows.Forms;
 using System.ComponentModel;
 
 namespace Dalrazo.Rf.Componentes
 {
    /// <summary>
-   /// Text box for EAN/UCC codes. All of its behaviour comes from TextBoxGS1_128. The components
+   /// Text box for EAN/UCC codes. All of its behaviour comes from CuadroTextoEANUCC128. The components
    /// field is only ever disposed.
    /// </summary>
-   public class CuadroTextoEANUC : TextBoxGS1_128
+   public class CuadroTextoEANUC : CuadroTextoEANUCC128
    {
       private System.ComponentModel.IContainer components = null;
 

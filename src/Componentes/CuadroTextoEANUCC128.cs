@@ -4,7 +4,7 @@ namespace Dalrazo.Rf.Componentes
    using System.ComponentModel;
    using System.Linq;
 
-   using GL = Dalrazo.Rf.Componentes.WinForms.FormatoGS1_128;
+   using GL = Dalrazo.Rf.Componentes.EANUCC128;
    using WF = System.Windows.Forms;
 
    /// <summary>
@@ -18,6 +18,12 @@ namespace Dalrazo.Rf.Componentes
       public CuadroTextoEANUCC128()
       {
          this.NormaEANUCC128 = false;
+      }
+
+      public CuadroTextoEANUCC128(IContainer container)
+         : this()
+      {
+         container.Add(this);
       }
 
       protected override void OnValidating(CancelEventArgs e)
