@@ -218,6 +218,7 @@ namespace Dalrazo.Rf
 			botonCancelar.Size = new Size(75, 23);
 			botonCancelar.TabIndex = 0;
 			botonCancelar.Text = "Cancelar";
+			botonCancelar.Click += botonCancelar_Click;
 
 			loadingCircle1.Active = false;
 			loadingCircle1.Color = Color.FromArgb(160, 190, 118);

@@ -131,15 +131,15 @@ namespace Dalrazo.Rf.Componentes
             nuevaFecha = primerDia.AddMonths(1).AddDays(-1);
          }
 
-         // When the new date is out of range, only the combo is reset to the limit's month. That
-         // reset re-enters this handler, which sets the date.
+         // When the new date is out of range, the date goes to the limit, and Fecha brings the
+         // month and the year along with it.
          if (nuevaFecha < calendario.MinimaFecha)
          {
-            this.comboMeses.SelectedIndex = calendario.MinimaFecha.Month - 1;
+            this.Fecha = calendario.MinimaFecha;
          }
          else if (nuevaFecha > calendario.MaximaFecha)
          {
-            this.comboMeses.SelectedIndex = calendario.MaximaFecha.Month - 1;
+            this.Fecha = calendario.MaximaFecha;
          }
          else
          {
@@ -162,17 +162,15 @@ namespace Dalrazo.Rf.Componentes
             nuevaFecha = primerDia.AddMonths(1).AddDays(-1);
          }
 
-         // When the new date is out of range, the month and year are reset to the limit's. The
-         // date itself is set by the handlers this re-enters.
+         // When the new date is out of range, the date goes to the limit, and Fecha brings the
+         // month and the year along with it.
          if (nuevaFecha < calendario.MinimaFecha)
          {
-            this.comboMeses.SelectedIndex = calendario.MinimaFecha.Month - 1;
-            this.textoAnyo.Value = calendario.MinimaFecha.Year;
+            this.Fecha = calendario.MinimaFecha;
          }
          else if (nuevaFecha > calendario.MaximaFecha)
          {
-            this.comboMeses.SelectedIndex = calendario.MaximaFecha.Month - 1;
-            this.textoAnyo.Value = calendario.MaximaFecha.Year;
+            this.Fecha = calendario.MaximaFecha;
          }
          else
          {

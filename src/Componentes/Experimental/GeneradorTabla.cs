@@ -24,6 +24,7 @@ namespace Dalrazo.Rf.Componentes.Experimental
             {
                 if (this.Componente != null)
                 {
+                    this.Tabla.Controls.Add(this.Componente);
                     this.Tabla.SetColumn(this.Componente, celda.Columna);
                     this.Tabla.SetRow(this.Componente, celda.Fila);
                 }
