@@ -1,0 +1,122 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Dalrazo.Rf.Componentes;
+using Dalrazo.Rf.Componentes.Experimental;
+using Xunit;
+using Boton = Dalrazo.Rf.Componentes.Experimental.Boton;
+using Tabla = Dalrazo.Rf.Componentes.Experimental.Tabla;
+
+namespace Dalrazo.Rf.Tests
+{
+    public class ControlesTests
+    {
+        private static void Invocar(Control p_control, string p_metodo)
+        {
+            p_control.GetType().GetMethod(p_metodo, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(p_control, new object[] { EventArgs.Empty });
+        }
+
+        private static Color Pixel(Control p_control, int x, int y)
+        {
+            using (var v_imagen = new Bitmap(p_control.Width, p_control.Height))
+            {
+                p_control.DrawToBitmap(v_imagen, new Rectangle(0, 0, p_control.Width, p_control.Height));
+                return v_imagen.GetPixel(x, y);
+            }
+        }
+
+        [Fact]
+        public void ElFocoInicialVaAlControlIndicado()
+        {
+            using (var v_form = new Form())
+            {
+                var v_primero = new TextBox { Location = new Point(5, 5) };
+                var v_segundo = new TextBox { Location = new Point(5, 35) };
+                v_form.Controls.AddRange(new Control[] { v_primero, v_segundo });
+                v_form.EstablecerFoco(v_segundo);
+                Control v_activo = null;
+                Dialogos.AlMostrar(p_form => { v_activo = p_form.ActiveControl; p_form.Close(); });
+                v_form.ShowDialog();
+                Assert.Same(v_segundo, v_activo);
+            }
+        }
+
+        [Fact]
+        public void BotonSalirCierraConSuResultadoYElTrianguloSeIluminaAlPasar()
+        {
+            using (var v_form = new Form { ClientSize = new Size(120, 120) })
+            {
+                var v_salir = new BotonSalir { DialogResult = DialogResult.Abort, Size = new Size(40, 40) };
+                v_salir.DialogResult = (DialogResult)99;
+                var v_menu = new BotonSalirMenu { BackColor = Color.White, ColorResaltado = Color.Red, Location = new Point(60, 0), Size = new Size(40, 40) };
+                v_form.Controls.AddRange(new Control[] { v_salir, v_menu });
+                Color v_antes = Color.Empty, v_encima = Color.Empty;
+                Dialogos.AlMostrar(p_form =>
+                {
+                    v_antes = Pixel(v_menu, 10, 10);
+                    Invocar(v_menu, "OnMouseEnter");
+                    var v_espera = new Timer { Interval = 400 };
+                    v_espera.Tick += (sender, e) =>
+                    {
+                        v_espera.Dispose();
+                        v_encima = Pixel(v_menu, 10, 10);
+                        v_salir.PerformClick();
+                    };
+                    v_espera.Start();
+                });
+                Assert.Equal(DialogResult.Abort, v_form.ShowDialog());
+                Assert.Equal(Color.White.ToArgb(), v_antes.ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), v_encima.ToArgb());
+            }
+        }
+
+        [Fact]
+        public void LaBurbujaEncajaLaImagenEnSuMarco()
+        {
+            using (var v_imagen = new Bitmap(20, 10))
+            using (var v_burbuja = new Burbuja { Size = new Size(40, 40) })
+            {
+                using (var g = Graphics.FromImage(v_imagen)) g.Clear(Color.Blue);
+                v_burbuja.Imagen = v_imagen;
+                Assert.Equal(Color.Blue.ToArgb(), Pixel(v_burbuja, 20, 20).ToArgb());
+                // The 2:1 picture fits 40x20, centred: nothing of it above row 10.
+                Assert.NotEqual(Color.Blue.ToArgb(), Pixel(v_burbuja, 20, 5).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void ElFormularioGeneradoColocaCadaCeldaYSusBotonesActuan()
+        {
+            bool v_pulsado = false;
+            var v_tabla = new Tabla
+            {
+                Columnas = new[] { Columna.Automatica(), Columna.Porcentual(100) },
+                Filas = new[] { Fila.Automatica(), Fila.Fija(30) },
+                Celdas = new[]
+                {
+                    Celda.En(0, 0).Contenido(new Prompt { Texto = "Ubicación" }),
+                    Celda.En(1, 1).Contenido(new Boton { Texto = "Confirmar", Accion = p => v_pulsado = true }),
+                    Celda.En(1, 0)
+                }
+            };
+            using (Form v_form = GeneradorForm.Generar("Ubicar", null, v_tabla))
+            {
+                var v_panel = Dialogos.Controles<TableLayoutPanel>(v_form).Single();
+                Assert.Equal(2, v_panel.Controls.Count);
+                var v_etiqueta = v_panel.Controls.OfType<Label>().Single();
+                Assert.Equal("Ubicación", v_etiqueta.Text);
+                Assert.Equal(new TableLayoutPanelCellPosition(0, 0), v_panel.GetCellPosition(v_etiqueta));
+                var v_boton = v_panel.Controls.OfType<Button>().Single();
+                Assert.Equal(new TableLayoutPanelCellPosition(1, 1), v_panel.GetCellPosition(v_boton));
+                Dialogos.AlMostrar(p_form => { Dialogos.Boton(p_form, "Confirmar").PerformClick(); p_form.Close(); });
+                v_form.ShowDialog();
+                Assert.True(v_pulsado);
+                Assert.Equal("Ubicar", v_form.Text);
+            }
+
+            Assert.Throws<NullReferenceException>(() => GeneradorForm.Generar("Ubicar", null, new Tabla()));
+        }
+    }
+}
