@@ -191,14 +191,14 @@ namespace Dalrazo.Rf.Componentes
         }
 
         /// <summary>
-        /// Reads a six-digit value as two-digit groups in the order year, month, day. Each part is
-        /// passed unchanged to the DateTime constructor. A month or day out of range, such as 13 or
-        /// 00, throws ArgumentOutOfRangeException.
+        /// Reads a six-digit value as two-digit groups in the order year, month, day; the year is
+        /// taken in this century. A month or day out of range, such as 13 or 00, throws
+        /// ArgumentOutOfRangeException.
         /// </summary>
         private static DateTime ConvertirAFecha(string s)
         {
             //Si no ponen los días estamos en un problema
-            int años = int.Parse(s.Substring(0, 2));
+            int años = 2000 + int.Parse(s.Substring(0, 2));
             int meses = int.Parse(s.Substring(2, 2));
             int dias = int.Parse(s.Substring(4, 2));
             DateTime fecha = new DateTime(años, meses, dias);
