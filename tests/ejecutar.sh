@@ -1,5 +1,17 @@
 #!/usr/bin/env bash
-# Builds everything and runs every test, starting what the tests need: an Xvfb display.
+# Builds everything and runs every test, starting what the tests need: an Xvfb display, the SMTP
+# receiver (127.0.0.1:2525) and the SOAP error-service stand-in (127.0.0.1:8731).
 set -euo pipefail
 cd "$(dirname "$0")/.."
-xvfb-run -a -s "-screen 0 1024x768x24" dotnet test Dalrazo.Rf.sln "$@"
+trabajo=$(mktemp -d)
+pids=()
+terminar() { kill "${pids[@]}" 2>/dev/null || true; rm -rf "$trabajo"; }
+trap terminar EXIT
+
+dotnet build Dalrazo.Rf.sln -v q -nologo
+mkdir -p "$trabajo/buzon/new" "$trabajo/buzon/cur" "$trabajo/buzon/tmp" "$trabajo/registro"
+/usr/bin/python3 tests/smtp.py 2525 "$trabajo/buzon" rf.avisos Clave.2026 & pids+=($!)
+mono stubs/ServicioErrores/bin/Debug/net48/ServicioErrores.exe http://127.0.0.1:8731/ "$trabajo/registro" & pids+=($!)
+sleep 2
+export DALRAZO_BUZON="$trabajo/buzon" DALRAZO_REGISTRO="$trabajo/registro"
+xvfb-run -a -s "-screen 0 1024x768x24" dotnet test Dalrazo.Rf.sln --no-build "$@"
