@@ -8,14 +8,11 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
-using Dalrazo.Datos;
-using Dalrazo.Datos.Core;
 using Dalrazo.Rf.Componentes.Bd;
 using Dalrazo.Rf.Componentes.Bd.Msdaora.Descriptores;
 using Dalrazo.Rf.Componentes.Bd.OleDb;
 using Dalrazo.Rf.Componentes.Bd.OleDb.Descriptores;
 using Dalrazo.Rf.Componentes.Bd.OracleClient;
-using Dalrazo.Rf.Objetos;
 
 namespace Dalrazo.Rf.Componentes
 {

@@ -165,15 +165,15 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
             // OutAttribute is checked before IsByRef because out parameters are by-ref too;
             // otherwise they would be classed as Referencia.
             parametro = new Parametro(p_nuevaPosicion, p_info.Name, tipo,
-                    p_info.IsDefined(typeof(OutAttribute), false) ? Direccion.Out :
-                    p_info.ParameterType.IsByRef ? Direccion.Referencia : Direccion.Entrada,
+                    p_info.IsDefined(typeof(OutAttribute), false) ? Direccion.Salida :
+                    p_info.ParameterType.IsByRef ? Direccion.Entrada | Direccion.Salida : Direccion.Entrada,
                     new FachadaICustomAttributeProvider(p_info));
 
             return parametro;
         }
 
         public static Parametro Parametro(int p_posicion, string p_nombre, Type p_tipo, Direccion p_direccion,
-            IDecorable p_atributos)
+            IDecorable p_atributos = null)
         {
             return new Parametro(p_posicion, p_nombre, p_tipo, p_direccion, p_atributos);
         }

@@ -10,6 +10,7 @@ using System.Reflection.Emit;
 using System.Runtime.InteropServices;
 using Dalrazo.Rf.Componentes.Bd.Expresiones;
 using Dalrazo.Rf.Componentes.Bd;
+using Dalrazo.Rf.Componentes.Bd.OleDb;
 using Dalrazo.Rf.Componentes.Bd.Sentencias;
 
 namespace Dalrazo.Rf.Componentes.Bd.OracleClient
