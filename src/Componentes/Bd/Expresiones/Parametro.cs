@@ -137,6 +137,8 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
         public void Obtener(ILGenerator p_codigo)
         {
             p_codigo.Emit(OpCodes.Ldarg, this.Posicion);
+            // An out or ref argument holds the address, so its value is read through it.
+            if (!this.DeEntrada) p_codigo.Emit(OpCodes.Ldobj, this.Tipo);
         }
 
         /// <summary>

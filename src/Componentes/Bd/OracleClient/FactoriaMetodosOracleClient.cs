@@ -821,7 +821,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 				.ToArray();
 			// This is a lazy query. It is re-evaluated wherever it is used, and every use produces
 			// the same entries.
-			var v_parametrosDeSalida = v_parametros.Where(p_parametro => p_parametro.Parametro.DeSalida);
+			var v_parametrosDeSalida = v_parametros.Where(p_parametro => p_parametro.Parametro.DeSalida || p_parametro.Parametro.DeEntradaSalida);
 
 			Expresiones.Variable v_resultado = null;
 			IDescriptorTipo v_descriptorResultado = null;
