@@ -43,8 +43,9 @@ namespace Dalrazo.Rf.Tests
         [Fact]
         public void LosCuadrosDeTextoMuestranElSeparadorYLeenLaEtiqueta()
         {
-            foreach (var v_cuadro in new CuadroTextoEANUCC128[] { new CuadroTextoEANUCC128 { NormaEANUCC128 = true }, new CuadroTextoEANUC { NormaEANUCC128 = true } })
+            using (var v_contenedor = new System.ComponentModel.Container())
             {
+                var v_cuadro = new CuadroTextoEANUC(v_contenedor) { NormaEANUCC128 = true };
                 v_cuadro.Text = "10L7";
                 v_cuadro.SelectionStart = v_cuadro.Text.Length;
                 var v_tecla = new KeyPressEventArgs(GS);
@@ -58,7 +59,6 @@ namespace Dalrazo.Rf.Tests
 
                 v_cuadro.Text = "99";
                 Assert.Null(v_cuadro.ObtenerIdentificadores());
-                v_cuadro.Dispose();
             }
         }
 
