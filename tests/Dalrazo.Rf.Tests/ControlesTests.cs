@@ -28,7 +28,7 @@ namespace Dalrazo.Rf.Tests
         }
 
         [Fact]
-        public void ElFocoInicialVaAlControlIndicado()
+        public void ElFocoInicialVaAlControlIndicadoEnCuantoPuedeTomarlo()
         {
             using (var v_form = new Form())
             {
@@ -40,6 +40,27 @@ namespace Dalrazo.Rf.Tests
                 Dialogos.AlMostrar(p_form => { v_activo = p_form.ActiveControl; p_form.Close(); });
                 v_form.ShowDialog();
                 Assert.Same(v_segundo, v_activo);
+            }
+
+            // A control that cannot take the focus yet gets it at the next activation.
+            using (var v_form = new Form())
+            {
+                var v_primero = new TextBox { Location = new Point(5, 5) };
+                var v_segundo = new TextBox { Location = new Point(5, 35), Enabled = false };
+                v_form.Controls.AddRange(new Control[] { v_primero, v_segundo });
+                v_form.EstablecerFoco(v_segundo);
+                Control v_antes = null, v_despues = null;
+                Dialogos.AlMostrar(p_form =>
+                {
+                    v_antes = p_form.ActiveControl;
+                    v_segundo.Enabled = true;
+                    Invocar(p_form, "OnActivated");
+                    v_despues = p_form.ActiveControl;
+                    p_form.Close();
+                });
+                v_form.ShowDialog();
+                Assert.NotSame(v_segundo, v_antes);
+                Assert.Same(v_segundo, v_despues);
             }
         }
 

@@ -76,6 +76,9 @@ namespace Dalrazo.Rf.Tests
                 v_prompts.SetItem(v_etiqueta, "ETQ_UBIC");
                 v_prompts.SetItem(v_boton, "BTN_OK");
                 v_prompts.SetItem(v_otra, "VACIO");
+                v_prompts.SetItem(v_quitada, "NO_EXISTE");
+                v_prompts.ActualizarPrompts(v_contexto);
+                Assert.Equal("quitada", v_quitada.Text);
                 v_prompts.SetItem(v_quitada, "BTN_OK");
                 v_prompts.SetItem(v_quitada, "");
                 v_prompts.ActualizarPrompts(v_contexto);
