@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dalrazo.Rf.Componentes;
 using Dalrazo.Rf.Componentes.Experimental;
@@ -13,11 +12,6 @@ namespace Dalrazo.Rf.Tests
 {
     public class ControlesTests
     {
-        private static void Invocar(Control p_control, string p_metodo)
-        {
-            p_control.GetType().GetMethod(p_metodo, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(p_control, new object[] { EventArgs.Empty });
-        }
-
         private static Color Pixel(Control p_control, int x, int y)
         {
             using (var v_imagen = new Bitmap(p_control.Width, p_control.Height))
@@ -54,7 +48,7 @@ namespace Dalrazo.Rf.Tests
                 {
                     v_antes = p_form.ActiveControl;
                     v_segundo.Enabled = true;
-                    Invocar(p_form, "OnActivated");
+                    Dialogos.Invocar(p_form, "OnActivated", EventArgs.Empty);
                     v_despues = p_form.ActiveControl;
                     p_form.Close();
                 });
@@ -77,7 +71,7 @@ namespace Dalrazo.Rf.Tests
                 Dialogos.AlMostrar(p_form =>
                 {
                     v_antes = Pixel(v_menu, 10, 10);
-                    Invocar(v_menu, "OnMouseEnter");
+                    Dialogos.Invocar(v_menu, "OnMouseEnter", EventArgs.Empty);
                     var v_espera = new Timer { Interval = 400 };
                     v_espera.Tick += (sender, e) =>
                     {

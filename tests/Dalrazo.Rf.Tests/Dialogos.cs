@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Dalrazo.Rf.Tests
@@ -55,6 +56,12 @@ namespace Dalrazo.Rf.Tests
                 if (v_hijo is T) yield return (T)v_hijo;
                 foreach (T v_nieto in Controles<T>(v_hijo)) yield return v_nieto;
             }
+        }
+
+        /// <summary>Raises a control's event as Windows Forms does, through its protected On… method.</summary>
+        public static void Invocar(Control p_control, string p_metodo, EventArgs p_argumentos)
+        {
+            p_control.GetType().GetMethod(p_metodo, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(p_control, new object[] { p_argumentos });
         }
 
         public static string Mensaje(Form p_form)

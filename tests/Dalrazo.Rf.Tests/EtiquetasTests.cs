@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Windows.Forms;
 using Dalrazo.Datos;
 using Dalrazo.Rf.Componentes;
@@ -49,7 +48,7 @@ namespace Dalrazo.Rf.Tests
                 v_cuadro.Text = "10L7";
                 v_cuadro.SelectionStart = v_cuadro.Text.Length;
                 var v_tecla = new KeyPressEventArgs(GS);
-                typeof(TextBox).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v_cuadro, new object[] { v_tecla });
+                Dialogos.Invocar(v_cuadro, "OnKeyPress", v_tecla);
                 Assert.True(v_tecla.Handled);
                 v_cuadro.AppendText("3705");
                 Assert.Equal("10L7¬3705", v_cuadro.Text);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dalrazo.Rf.Componentes;
 using Xunit;
@@ -31,10 +30,8 @@ namespace Dalrazo.Rf.Tests
 
         private static void DobleClic(Form p_form, int p_fila)
         {
-            var v_tabla = Dialogos.Controles<DataGridView>(p_form).Single();
-            v_tabla.CurrentCell = v_tabla.Rows[p_fila].Cells[0];
-            typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(v_tabla, new object[] { new DataGridViewCellEventArgs(0, p_fila) });
+            ElegirFila(p_form, p_fila);
+            Dialogos.Invocar(Dialogos.Controles<DataGridView>(p_form).Single(), "OnCellDoubleClick", new DataGridViewCellEventArgs(0, p_fila));
         }
 
         [Fact]
