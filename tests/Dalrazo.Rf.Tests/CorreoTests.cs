@@ -129,6 +129,27 @@ namespace Dalrazo.Rf.Tests
         }
 
         [Fact]
+        public void UnAdjuntoSinTipoNiIdLlegaConSuContenido()
+        {
+            string v_fichero = Path.Combine(Path.GetTempPath(), "albaran.txt");
+            File.WriteAllText(v_fichero, "Albarán 4471: 12 bultos");
+            var v_antes = Directory.GetFiles(buzon);
+
+            new Mensaje("rf.avisos", Clave, "127.0.0.1", 2525)
+            {
+                Remitente = "rf@dalrazo.es",
+                Destinatarios = new[] { "jefe@dalrazo.es" },
+                Asunto = "Albarán",
+                Texto = "<p>Adjunto el albarán</p>",
+                Adjuntos = new[] { new Adjunto(v_fichero) }
+            }.Enviar();
+
+            string v_correo = EsperarNuevo(buzon, v_antes);
+            Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(v_fichero)), v_correo.Replace("\n", ""));
+            Assert.DoesNotContain("Content-ID", v_correo);
+        }
+
+        [Fact]
         public void ElErrorSeInformaPorCorreoYAlServicio()
         {
             string v_correo = Decodificar(InformarEnDominio("", buzon));
