@@ -115,7 +115,8 @@ namespace Dalrazo.Rf
                 }
 
                 // Grow or shrink the form by however much the wrapped message is taller or shorter
-                // than the label's designed height.
+                // than the label, laid out first so that its height is the one the scaled form gives.
+                PerformLayout();
                 int altura = g.MeasureString(mensaje, etiquetaMensaje.Font, etiquetaMensaje.Width).ToSize().Height;
                 int difAltura = altura - etiquetaMensaje.Height;
                 Height += difAltura;
@@ -175,6 +176,7 @@ namespace Dalrazo.Rf
                     boton.Width = anchoBoton;
                 }
 
+                PerformLayout();
                 int altura = g.MeasureString(mensaje, etiquetaMensaje.Font, etiquetaMensaje.Width).ToSize().Height;
                 int difAltura = altura - etiquetaMensaje.Height;
                 Height += difAltura;

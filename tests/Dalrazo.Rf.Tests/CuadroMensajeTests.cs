@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Dalrazo.Datos;
 using Xunit;
@@ -20,6 +22,35 @@ namespace Dalrazo.Rf.Tests
             {
                 Dialogos.Pulsar("Cancelar");
                 Assert.Equal(DialogResult.Cancel, CuadroMensaje.Abrir(v_propietario, "¿Salir?", BotonCuadroMensaje.Aceptar | BotonCuadroMensaje.Cancelar));
+            }
+        }
+
+        [Fact]
+        public void UnMensajeLargoCabeEnteroTambienConLaLetraAjustada()
+        {
+            const string v_mensaje = "La ubicación A-03-02 está llena.\nDeje los 12 bultos del pedido 4471 en la zona de tránsito T1 y avise al jefe de turno antes de seguir con la ruta.";
+            try
+            {
+                foreach (var v_argumentos in new[] { new string[0], new[] { "pantalla=480*800", "ajustar=si" } })
+                {
+                    Entorno.Argumentos = new ArgumentosOracle(v_argumentos);
+                    Size v_necesario = Size.Empty, v_etiqueta = Size.Empty;
+                    Dialogos.AlMostrar(p_form =>
+                    {
+                        Label v_label = Dialogos.Controles<Label>(p_form).Single();
+                        v_necesario = TextRenderer.MeasureText(v_mensaje, v_label.Font, new Size(v_label.Width, 0), TextFormatFlags.WordBreak);
+                        v_etiqueta = v_label.Size;
+                        Dialogos.Boton(p_form, "Aceptar").PerformClick();
+                    });
+                    CuadroMensaje.Abrir(v_mensaje, BotonCuadroMensaje.Aceptar);
+                    Assert.InRange(v_necesario.Height, 1, v_etiqueta.Height);
+                }
+            }
+            finally
+            {
+                Entorno.Argumentos = new ArgumentosOracle(new string[0]);
+                Entorno.Pantalla = null;
+                Entorno.Resolucion = null;
             }
         }
 
