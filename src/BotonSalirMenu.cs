@@ -244,6 +244,14 @@ namespace Dalrazo.Rf
 
 		#region DialogResult
 
+		protected override void OnClick(EventArgs e)
+		{
+			// As BotonSalir does: the form, when there is one, closes with this button's result.
+			Form form = FindForm();
+			if(form != null) form.DialogResult = dialogResult;
+			base.OnClick(e);
+		}
+
 		[DefaultValue(DialogResult.None)]
 		public DialogResult DialogResult
 		{

@@ -81,7 +81,8 @@ namespace Dalrazo.Rf
                             }
                             // Pixels left pure magenta after the mask is drawn become transparent.
                             bitmap_1.MakeTransparent(Color.Magenta);
-                            g.DrawImage(bitmap_1, target);
+                            // The picture already stands at target, so the layer is drawn 1:1.
+                            g.DrawImage(bitmap_1, ClientRectangle);
                             // Reflection is drawn last, over the picture.
                             g.DrawImage(Componentes.IU.burbuja_reflejo, target);
                         }

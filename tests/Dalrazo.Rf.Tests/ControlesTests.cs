@@ -84,6 +84,11 @@ namespace Dalrazo.Rf.Tests
                 Assert.Equal(DialogResult.Abort, v_form.ShowDialog());
                 Assert.Equal(Color.White.ToArgb(), v_antes.ToArgb());
                 Assert.Equal(Color.Red.ToArgb(), v_encima.ToArgb());
+
+                // The menu exit button hands its result on too (Close alone would give Cancel).
+                v_menu.DialogResult = DialogResult.Ignore;
+                Dialogos.AlMostrar(p_form => { v_menu.PerformClick(); p_form.Close(); });
+                Assert.Equal(DialogResult.Ignore, v_form.ShowDialog());
             }
         }
 
@@ -95,8 +100,9 @@ namespace Dalrazo.Rf.Tests
             {
                 using (var g = Graphics.FromImage(v_imagen)) g.Clear(Color.Blue);
                 v_burbuja.Imagen = v_imagen;
-                Assert.Equal(Color.Blue.ToArgb(), Pixel(v_burbuja, 20, 20).ToArgb());
-                // The 2:1 picture fits 40x20, centred: nothing of it above row 10.
+                // The 2:1 picture fits 40x20, centred at rows 10-29, and is drawn 3 px inside it.
+                Assert.Equal(Color.Blue.ToArgb(), Pixel(v_burbuja, 20, 14).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), Pixel(v_burbuja, 20, 25).ToArgb());
                 Assert.NotEqual(Color.Blue.ToArgb(), Pixel(v_burbuja, 20, 5).ToArgb());
             }
         }
@@ -132,6 +138,35 @@ namespace Dalrazo.Rf.Tests
             }
 
             Assert.Throws<NullReferenceException>(() => GeneradorForm.Generar("Ubicar", null, new Tabla()));
+        }
+
+        [Fact]
+        public void CadaControlGeneradoCabeEnteroEnSuTabla()
+        {
+            var v_botones = new Tabla
+            {
+                Columnas = new[] { Columna.Porcentual(50), Columna.Porcentual(50) },
+                Filas = new[] { Fila.Automatica() },
+                Celdas = new[] { Celda.En(0, 0).Contenido(new Boton { Texto = "Aceptar" }), Celda.En(1, 0).Contenido(new Boton { Texto = "Cancelar" }) }
+            };
+            var v_tabla = new Tabla
+            {
+                Columnas = new[] { Columna.Porcentual(40), Columna.Porcentual(60) },
+                Filas = Enumerable.Repeat(Fila.Automatica(), 7).Concat(new[] { Fila.Porcentual(100) }).ToArray(),
+                Celdas = Enumerable.Range(0, 7).Select(i => Celda.En(0, i).Contenido(new Prompt { Texto = "Dato " + i })).Concat(new[] { Celda.En(1, 7).Contenido(v_botones) }).ToArray()
+            };
+            using (Form v_form = GeneradorForm.Generar("Expedir", null, v_tabla))
+            {
+                Control[] v_fuera = null;
+                Dialogos.AlMostrar(p_form =>
+                {
+                    v_fuera = Dialogos.Controles<Control>(Dialogos.Controles<TableLayoutPanel>(p_form).First().Parent)
+                        .Where(p_control => !p_control.Parent.ClientRectangle.Contains(p_control.Bounds)).ToArray();
+                    p_form.Close();
+                });
+                v_form.ShowDialog();
+                Assert.Empty(v_fuera);
+            }
         }
     }
 }

@@ -33,6 +33,8 @@ namespace Dalrazo.Rf.Componentes.Experimental
             {
                 Control componente = FactoriaComponentes.Crear(item);
                 Form.InsertarEnContenido(componente);
+                // The content panel flows its controls and sizes none, so it bounds the root table.
+                componente.MaximumSize = componente.Parent.ClientSize - componente.Margin.Size;
             }
         }
 

@@ -41,6 +41,10 @@ namespace Dalrazo.Rf.Componentes.Experimental
         public static TableLayoutPanel Generar(Tabla item)
         {
             TableLayoutPanel tabla = new TableLayoutPanel();
+            // Each table takes the space it is given (its cell, when nested) and gives automatic
+            // rows and columns the size of its content.
+            tabla.AutoSize = true;
+            tabla.Dock = DockStyle.Fill;
 
             // Counts come from the array lengths, and styles are added in array order, so
             // Columnas[i] styles column i and Filas[i] styles row i.
