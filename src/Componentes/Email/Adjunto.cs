@@ -1,3 +1,5 @@
+using System.Net.Mail;
+
 namespace Dalrazo.Rf.Componentes.Email
 {
     /// <summary>
@@ -18,6 +20,18 @@ namespace Dalrazo.Rf.Componentes.Email
             Ruta = p_ruta;
             Id = p_id;
             Tipo = p_tipo;
+        }
+
+        /// <summary>
+        /// The mail attachment. A null Tipo or Id is not set: the file's own type is used and no
+        /// Content-ID is written.
+        /// </summary>
+        internal Attachment CrearAdjuntoCorreo()
+        {
+            Attachment v_adjunto = Tipo == null ? new Attachment(Ruta) : new Attachment(Ruta, Tipo);
+            if (Id != null)
+                v_adjunto.ContentId = Id;
+            return v_adjunto;
         }
     }
 }

@@ -73,13 +73,7 @@ namespace Dalrazo.Rf.Componentes.Email
                 v_email.Subject = Asunto;
 
                 foreach (Adjunto v_adjunto in Adjuntos ?? Enumerable.Empty<Adjunto>())
-                {
-                    // A null type or Id is not set: the file's own type is used and no Content-ID is written.
-                    Attachment v_adjuntoCorreo = v_adjunto.Tipo == null ? new Attachment(v_adjunto.Ruta) : new Attachment(v_adjunto.Ruta, v_adjunto.Tipo);
-                    if (v_adjunto.Id != null)
-                        v_adjuntoCorreo.ContentId = v_adjunto.Id;
-                    v_email.Attachments.Add(v_adjuntoCorreo);
-                }
+                    v_email.Attachments.Add(v_adjunto.CrearAdjuntoCorreo());
 
                 v_email.Body = Texto;
                 // The body is always sent as HTML.

@@ -50,13 +50,7 @@ namespace Dalrazo.Rf.Componentes.Email
                 // Each attachment is read from its path, with Id used as the Content-ID for inline
                 // images.
                 foreach (Adjunto v_adjunto in Adjuntos ?? Enumerable.Empty<Adjunto>())
-                {
-                    // A null type or Id is not set: the file's own type is used and no Content-ID is written.
-                    Attachment v_adjuntoCorreo = v_adjunto.Tipo == null ? new Attachment(v_adjunto.Ruta) : new Attachment(v_adjunto.Ruta, v_adjunto.Tipo);
-                    if (v_adjunto.Id != null)
-                        v_adjuntoCorreo.ContentId = v_adjunto.Id;
-                    v_email.Attachments.Add(v_adjuntoCorreo);
-                }
+                    v_email.Attachments.Add(v_adjunto.CrearAdjuntoCorreo());
 
                 v_email.Body = Texto;
                 v_email.IsBodyHtml = true;
