@@ -76,13 +76,13 @@ namespace Dalrazo.Rf.Componentes
 
         private static string ResuelveParametros(string p_sql, ParameterInfo[] p_parametros, params object[] p_args)
         {
-            // Every '@' in the text is treated as a parameter marker, including one inside a
-            // quoted literal. The pattern allows an empty name, so a lone '@' also matches.
+            // Every '@' followed by a parameter's name is a marker, including one inside a quoted
+            // literal. Any other '@', such as a lone one or a database link, stays as it is.
             var v_resultado = parametroNombradoSql.Replace(p_sql, p_coincidencia =>
             {
-                // The lookup compares names case-sensitively. An unknown name yields -1, so the
-                // indexing below throws IndexOutOfRangeException.
+                // The lookup compares names case-sensitively. An unknown name yields -1.
                 var v_indiceParametro = Array.FindIndex(p_parametros, p_parametro => p_parametro.Name == p_coincidencia.Groups[1].Value);
+                if (v_indiceParametro < 0) return p_coincidencia.Value;
                 var v_valor = p_args[v_indiceParametro];
                 // The escaper is chosen by the declared parameter type, not the runtime value
                 // type. Types are matched exactly.
@@ -212,7 +212,7 @@ namespace Dalrazo.Rf.Componentes
             { typeof(decimal),p_valor => EscapaValorNumerico((decimal)p_valor) },
             { typeof(float),  p_valor => EscapaValorNumerico((float)p_valor) },
             { typeof(double), p_valor => EscapaValorNumerico((double)p_valor) },
-            { typeof(DateTime), p_valor => string.Format("'{0:dd/MM/yyyy HH:mm:ss}'", (DateTime)p_valor) },
+            { typeof(DateTime), p_valor => string.Format(System.Globalization.CultureInfo.InvariantCulture, "'{0:dd/MM/yyyy HH:mm:ss}'", (DateTime)p_valor) },
 
             { typeof(byte?),    p_valor => EscapaValorNumerico((byte?)p_valor) },
             { typeof(sbyte?),   p_valor => EscapaValorNumerico((sbyte?)p_valor) },
@@ -225,7 +225,7 @@ namespace Dalrazo.Rf.Componentes
             { typeof(decimal?), p_valor => EscapaValorNumerico((decimal?)p_valor) },
             { typeof(float?),   p_valor => EscapaValorNumerico((float?)p_valor) },
             { typeof(double?),  p_valor => EscapaValorNumerico((double?)p_valor) },
-            { typeof(DateTime?),p_valor => ((DateTime?)p_valor).HasValue ? string.Format("'{0:dd/MM/yyyy HH:mm:ss}'", ((DateTime?)p_valor).Value) : "null" },
+            { typeof(DateTime?),p_valor => ((DateTime?)p_valor).HasValue ? string.Format(System.Globalization.CultureInfo.InvariantCulture, "'{0:dd/MM/yyyy HH:mm:ss}'", ((DateTime?)p_valor).Value) : "null" },
 
             { typeof(string),   p_valor => p_valor == null ? "null" : "'" + ((string)p_valor).Replace("'", "''") + "'" }
         };

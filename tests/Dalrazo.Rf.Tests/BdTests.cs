@@ -101,7 +101,18 @@ namespace Dalrazo.Rf.Tests
                     "WHERE (DESCRIPCION = @descripcion OR CANTIDAD >= @cantidad) AND PRECIO <= @precio " +
                     "AND ALTA >= STR_TO_DATE(@alta, '%d/%m/%Y %H:%i:%s') AND (LOTE = @lote OR @lote IS NULL) ORDER BY CODIGO");
 
-            var v_filas = v_consulta(transaccion, "Pera 'conferencia'", 12, 5m, new DateTime(2026, 12, 2), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null).ToList();
+            // The date literal keeps its slashes and colons under a culture that separates otherwise.
+            var v_cultura = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            List<IArticuloFila> v_filas;
+            try
+            {
+                v_filas = v_consulta(transaccion, "Pera 'conferencia'", 12, 5m, new DateTime(2026, 12, 2), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null).ToList();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = v_cultura;
+            }
             Assert.Equal(new[] { "PR02", "UV03" }, v_filas.Select(p => p.Codigo));
             Assert.Equal("Pera 'conferencia'", v_filas[0].Descripcion);
             Assert.Equal(3, v_filas[0].Cantidad);
@@ -111,7 +122,7 @@ namespace Dalrazo.Rf.Tests
             Assert.Equal(7, v_filas[1].Lote);
 
             var v_registros = Funcion.CrearSql<IEnumerable<IDataRecord>, string, int, decimal, DateTime, int?, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object, object>(conexion,
-                (descripcion, cantidad, precio, alta, lote, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60, a61, a62, a63) => "SELECT CODIGO FROM PKG.ARTICULOS WHERE LOTE = @lote AND DESCRIPCION <> @descripcion ORDER BY CODIGO");
+                (descripcion, cantidad, precio, alta, lote, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60, a61, a62, a63) => "SELECT CODIGO FROM PKG.ARTICULOS WHERE LOTE = @lote AND DESCRIPCION <> @descripcion AND DESCRIPCION <> 'rf@almacen' ORDER BY CODIGO");
             Assert.Equal(new[] { "MZ01", "UV03" }, v_registros(transaccion, "x' OR '1'='1", 0, 0m, DateTime.MinValue, 7, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null).Select(p => p.GetString(0)).ToList());
         }
 
@@ -145,7 +156,8 @@ namespace Dalrazo.Rf.Tests
                 v_comando.Parameters.Add(v_parametro);
             }
             OleDbCommandExtensions.ConvertNamedParametersToPositionalParameters(v_comando);
-            Assert.Equal("SELECT ? + ? * ?, ?", v_comando.CommandText);
+            // A name with no parameter, such as @c, is not a marker and stays as it is.
+            Assert.Equal("SELECT ? + ? * ?, @c", v_comando.CommandText);
             Assert.Equal(new object[] { 2, 5, 2 }, v_comando.Parameters.Cast<IDataParameter>().Select(p => p.Value));
             Assert.Equal(new[] { "@parameter0", "@parameter1", "@parameter2" }, v_comando.Parameters.Cast<IDataParameter>().Select(p => p.ParameterName));
         }

@@ -69,9 +69,8 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
         {
             ValorIgual igual;
 
-            // Compares the value with 1, so the result is 1 only when the value is 0; anything
-            // other than 0 or 1 also yields 1.
-            igual = new ValorIgual(p_valor, Entero(1));
+            // Compares the value with 0, so the result is 1 only when the value is 0 (false).
+            igual = new ValorIgual(p_valor, Entero(0));
 
             return igual;
         }

@@ -164,10 +164,10 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
 
         public void ObtenerDireccion(ILGenerator p_codigo)
         {
-            // For an in-out parameter the argument value itself is pushed, as in Establecer, where
-            // it is the target of the indirect store. Any other direction gets the address of the
-            // argument slot through ldarga.
-            if (this.DeEntradaSalida) p_codigo.Emit(OpCodes.Ldarg, this.Posicion); else p_codigo.Emit(OpCodes.Ldarga, this.Posicion);
+            // For an out or in-out parameter the argument value itself is the address, as in
+            // Establecer, where it is the target of the indirect store. An input parameter gets the
+            // address of the argument slot through ldarga.
+            if (!this.DeEntrada) p_codigo.Emit(OpCodes.Ldarg, this.Posicion); else p_codigo.Emit(OpCodes.Ldarga, this.Posicion);
         }
     }
 

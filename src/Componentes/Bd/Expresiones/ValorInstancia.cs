@@ -79,8 +79,8 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
             ConstructorInfo constructor;
 
             // The arguments are pushed before the constructor is looked up; a null parameter array
-            // would fail here, before the null check on the next line.
-            foreach (IExpresion parametro in this.parametros)
+            // pushes none.
+            foreach (IExpresion parametro in this.parametros ?? new IExpresion[0])
                 parametro.Obtener(p_codigo);
             tipos = this.parametros == null ? Type.EmptyTypes : this.parametros.Select(p_valor => p_valor.Tipo).ToArray();
             // When no constructor matches the argument types, this gives null and Emit then fails.

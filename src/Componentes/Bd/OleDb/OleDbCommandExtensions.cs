@@ -21,8 +21,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
         {
             List<IDbDataParameter> v_nuevosParametros = new List<IDbDataParameter>();
 
-            // Every "@name" token becomes "?" in text order, so a name used twice yields two
-            // placeholders and two copied parameters, keeping position and value in step.
+            // Every "@name" token of a parameter becomes "?" in text order, so a name used twice
+            // yields two placeholders and two copied parameters, keeping position and value in step.
             p_comando.CommandText = Regex.Replace(
                 p_comando.CommandText,
                 "(@\\w*)",
@@ -32,8 +32,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
                     // without the "@"; a stored "@id" would never match.
                     IDbDataParameter v_parametro = p_comando.Parameters.OfType<IDbDataParameter>().FirstOrDefault(a => "@" + a.ParameterName == match.Groups[1].Value);
 
-                    // An unmatched token still becomes "?" below but adds no parameter, so the
-                    // placeholder count can exceed the parameter count.
+                    // An unmatched token, such as a database link, stays as it is.
                     if (v_parametro != null)
                     {
                         // The count before adding gives zero-based names: the first match is
@@ -54,7 +53,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
                         v_nuevosParametros.Add(v_nuevoParametro);
                     }
 
-                    return "?";
+                    return v_parametro != null ? "?" : match.Value;
                 });
 
             // Clearing must follow the rewrite, since the lookup above reads the original

@@ -17,8 +17,8 @@ namespace Dalrazo.Rf.Componentes.Bd.Sentencias
         }
  
         /// <summary>
-        /// Expects the value on the evaluation stack and leaves a Nullable&lt;T&gt; in its place.
-        /// Every path must leave exactly one T before Newobj.
+        /// Expects the value on the evaluation stack and leaves a Nullable&lt;T&gt; in its place:
+        /// empty for DBNull, else the converted T wrapped by Newobj.
         /// </summary>
         public void Generar(ILGenerator p_codigo)
         {
@@ -30,20 +30,20 @@ namespace Dalrazo.Rf.Componentes.Bd.Sentencias
             p_codigo.Emit(OpCodes.Ldsfld, typeof(DBNull).GetField("Value"));
             p_codigo.Emit(OpCodes.Ceq);
             p_codigo.Emit(OpCodes.Brfalse_S, esNull);
-            // Drops the duplicated value, because this path loads a T from a zero-initialized
-            // local instead.
+            // Drops the duplicated value, because this path loads an empty Nullable<T> from a
+            // zero-initialized local instead.
             p_codigo.Emit(OpCodes.Pop);
-            LocalBuilder local = p_codigo.DeclareLocal(typeof(T));
+            LocalBuilder local = p_codigo.DeclareLocal(typeof(Nullable<T>));
             p_codigo.Emit(OpCodes.Ldloca, local);
-            p_codigo.Emit(OpCodes.Initobj, typeof(T));
+            p_codigo.Emit(OpCodes.Initobj, typeof(Nullable<T>));
             p_codigo.Emit(OpCodes.Ldloc, local);
             p_codigo.Emit(OpCodes.Br_S, esFin);
  
             p_codigo.MarkLabel(esNull);
             p_codigo.Emit(OpCodes.Call, metodo);
+            p_codigo.Emit(OpCodes.Newobj, typeof(Nullable<T>).GetConstructor(new Type[] { typeof(T) }));
  
             p_codigo.MarkLabel(esFin);
-            p_codigo.Emit(OpCodes.Newobj, typeof(Nullable<T>).GetConstructor(new Type[] { typeof(T) }));
         }
     }
 }

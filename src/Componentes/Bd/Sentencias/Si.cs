@@ -25,7 +25,7 @@ namespace Dalrazo.Rf.Componentes.Bd.Sentencias
             {
                 var finSi = p_codigo.DefineLabel();
                 condicion.Obtener(p_codigo);
-                p_codigo.Emit(OpCodes.Brtrue, finSi);
+                p_codigo.Emit(OpCodes.Brfalse, finSi);
                 entonces.Generar(p_codigo);
                 p_codigo.MarkLabel(finSi);
             }
