@@ -48,7 +48,8 @@ namespace Dalrazo.Rf.Componentes
             };
 
             // Identifiers whose values vary in length. In a label they end with \x1D unless they
-            // come last. Code 37 becomes an int; eight digits at most always fits in Int32.
+            // come last, so a "." in their rules matches any character but \x1D. Code 37 becomes
+            // an int; eight digits at most always fits in Int32.
             var descriptoresCamposVariables = new[] {
                 new { IA = "10", Regla=".{1,20}", Conversor=new Func<string, Object>(s=>s) },
                 new { IA = "21", Regla=".{1,20}", Conversor=new Func<string, Object>(s=>s) },
@@ -142,8 +143,8 @@ namespace Dalrazo.Rf.Componentes
                 "^\x1D?({0})+$",
                 descriptoresCamposFijos
                 .Select(p_descriptor => string.Format("({0}(?<IA{0}>{1}))", p_descriptor.IA, p_descriptor.Regla))
-                .Concat(descriptoresCamposVariables.Select(p_descriptor => string.Format("({0}(?<IA{0}>{1})\x1D)", p_descriptor.IA, p_descriptor.Regla)))
-                .Concat(descriptoresCamposVariables.Select(p_descriptor => string.Format("({0}(?<IA{0}>{1}))", p_descriptor.IA, p_descriptor.Regla)))
+                .Concat(descriptoresCamposVariables.Select(p_descriptor => string.Format("({0}(?<IA{0}>{1})\x1D)", p_descriptor.IA, p_descriptor.Regla.Replace(".", "[^\x1D]"))))
+                .Concat(descriptoresCamposVariables.Select(p_descriptor => string.Format("({0}(?<IA{0}>{1}))", p_descriptor.IA, p_descriptor.Regla.Replace(".", "[^\x1D]"))))
                 .Aggregate((a,b)=>a+"|"+b));
 
             FormatoNormaEANUCC128 = new Regex(formato);
@@ -192,15 +193,16 @@ namespace Dalrazo.Rf.Componentes
 
         /// <summary>
         /// Reads a six-digit value as two-digit groups in the order year, month, day; the year is
-        /// taken in this century. A month or day out of range, such as 13 or 00, throws
-        /// ArgumentOutOfRangeException.
+        /// taken in this century. Day 00 stands for the last day of the month. A month or day out
+        /// of range, such as month 13 or 00, throws ArgumentOutOfRangeException.
         /// </summary>
         private static DateTime ConvertirAFecha(string s)
         {
-            //Si no ponen los días estamos en un problema
             int años = 2000 + int.Parse(s.Substring(0, 2));
             int meses = int.Parse(s.Substring(2, 2));
             int dias = int.Parse(s.Substring(4, 2));
+            //Sin día, el último del mes
+            if (dias == 0) dias = DateTime.DaysInMonth(años, meses);
             DateTime fecha = new DateTime(años, meses, dias);
             return fecha;
         }

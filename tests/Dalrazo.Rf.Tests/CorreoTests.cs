@@ -47,6 +47,8 @@ namespace Dalrazo.Rf.Tests
             {
                 EnvioErrores.ConfigurarEnvio();
                 Trace.WriteLine(p_traza);
+                Trace.Write("Moviendo ");
+                Trace.WriteLine("a B-02");
                 EnvioErrores.EstablecerContexto(new { Pale = 4, Ubicacion = "A-01" });
                 EnvioErrores.IniciarEnvio(new InvalidOperationException(p_mensajeError));
             }
@@ -114,7 +116,7 @@ namespace Dalrazo.Rf.Tests
                 DestinatariosCopia = new[] { "calidad@dalrazo.es" },
                 Asunto = "Inventario cerrado"
             };
-            v_mensaje.CargarHtml("<html><body><p>Cerrado</p><img src='" + v_imagen + "'><img src='x.gif'></body></html>");
+            v_mensaje.CargarHtml("<html><body><p>Cerrado</p><img src='" + v_imagen + "'><img src='x.gif'><img src='https://www.dalrazo.es/logo.png'></body></html>");
             v_mensaje.Enviar();
 
             string v_correo = EsperarNuevo(buzon, v_antes);
@@ -123,7 +125,7 @@ namespace Dalrazo.Rf.Tests
             Assert.Contains("Cc: calidad@dalrazo.es", v_correo);
             string v_id = v_mensaje.Adjuntos.Single().Id;
             Assert.EndsWith("_logo_almacen", v_id);
-            Assert.Contains("<img src='cid:" + v_id + "'><img src='x.gif'>", v_correo);
+            Assert.Contains("<img src='cid:" + v_id + "'><img src='x.gif'><img src='https://www.dalrazo.es/logo.png'>", v_correo);
             Assert.Contains("image/png", v_correo);
             Assert.Contains("<" + v_id + ">", v_correo);
         }
@@ -135,7 +137,8 @@ namespace Dalrazo.Rf.Tests
             File.WriteAllText(v_fichero, "Albarán 4471: 12 bultos");
             var v_antes = Directory.GetFiles(buzon);
 
-            new Mensaje("rf.avisos", Clave, "127.0.0.1", 2525)
+            // Without arguments the message is sent through the configured mailSettings.
+            new Mensaje
             {
                 Remitente = "rf@dalrazo.es",
                 Destinatarios = new[] { "jefe@dalrazo.es" },
@@ -167,6 +170,8 @@ namespace Dalrazo.Rf.Tests
             Assert.Equal("Pale: 4\nUbicacion: A-01", v_campos["p_contexto"]);
             Assert.Equal("", v_campos["p_pilaLlamadas"]);
             Assert.Contains(" - Leyendo palé 4", v_campos["p_traza"]);
+            // A line written in two parts is kept once, with its end.
+            Assert.EndsWith(" - Moviendo \na B-02", v_campos["p_traza"]);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Dalrazo.Datos;
 using Dalrazo.Rf.Componentes;
@@ -29,6 +30,11 @@ namespace Dalrazo.Rf.Tests
         {
             // A leading separator is allowed, and a variable field ends at the next one.
             Assert.Equal("ABC", EANUCC128.ObtenerIdentificadores(GS + "21ABC" + GS + "0212345678901231").ObtenerValor("21"));
+            // Each variable field ends at its own separator, however many follow.
+            var v_ids = EANUCC128.ObtenerIdentificadores("10LOTE1" + GS + "21SERIE9" + GS + "240REF-3");
+            Assert.Equal(new[] { "LOTE1", "SERIE9", "REF-3" }, new[] { "10", "21", "240" }.Select(p => v_ids.ObtenerValor(p)));
+            // Day 00 is the last day of the month.
+            Assert.Equal(new DateTime(2026, 2, 28), EANUCC128.ObtenerIdentificadores("17260200").ObtenerValor("17"));
             // A variable field longer than its rule does not parse.
             Assert.Null(EANUCC128.ObtenerIdentificadores("21" + new string('A', 25)));
             // A fixed field of the wrong length does not parse.

@@ -28,7 +28,7 @@ namespace Dalrazo.Rf.Componentes.Email
 
         /// <summary>
         /// int.MinValue marks an unset port. No host or credentials are given, so sending with this
-        /// constructor depends on the SmtpClient values assigned in Enviar.
+        /// constructor uses the SmtpClient's configured values (system.net/mailSettings).
         /// </summary>
         public Mensaje() : this(null, null, null, int.MinValue) { }
 
@@ -115,13 +115,19 @@ namespace Dalrazo.Rf.Componentes.Email
                         throw new InvalidOperationException();
                 }
 
-                // Every setting is assigned explicitly from the constructor values.
-                SmtpClient v_smtp = new SmtpClient();
-                v_smtp.Credentials = credencialesEnvio;
-                v_smtp.Port = puerto;
-                v_smtp.Host = host;
-                v_smtp.EnableSsl = ssl;
-                v_smtp.Send(v_email);
+                // The constructor's settings replace the configured ones; the parameterless
+                // constructor (port int.MinValue) keeps them.
+                using (SmtpClient v_smtp = new SmtpClient())
+                {
+                    if (puerto != int.MinValue)
+                    {
+                        v_smtp.Credentials = credencialesEnvio;
+                        v_smtp.Port = puerto;
+                        v_smtp.Host = host;
+                        v_smtp.EnableSsl = ssl;
+                    }
+                    v_smtp.Send(v_email);
+                }
             }
         }
     }

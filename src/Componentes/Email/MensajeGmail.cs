@@ -92,14 +92,14 @@ namespace Dalrazo.Rf.Componentes.Email
                 }
 
                 // Port 587 with EnableSsl uses STARTTLS on the submission port.
-                SmtpClient v_smtp = new SmtpClient()
+                using (SmtpClient v_smtp = new SmtpClient()
                                         {
                                             Credentials = credencialesEnvio,
                                             Port = 587,
                                             Host = "smtp.gmail.com",
                                             EnableSsl = true
-                                        };
-                v_smtp.Send(v_email);
+                                        })
+                    v_smtp.Send(v_email);
             }
         }
     }

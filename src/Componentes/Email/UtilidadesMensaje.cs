@@ -28,10 +28,11 @@ namespace Dalrazo.Rf.Componentes.Email
             var v_adjuntos = new List<Adjunto>();
             foreach (var v_imagen in v_imagenes)
             {
-                // Images without a src, and images whose extension is not jpg, jpeg or png, are
-                // left unchanged. The lookup is case-sensitive, so ".PNG" is skipped.
+                // Images without a src or with a remote address, and images whose extension is not
+                // jpg, jpeg or png, are left unchanged. The lookup is case-sensitive, so ".PNG" is
+                // skipped.
                 string v_fuente = v_imagen.GetAttributeValue("src", null);
-                if (string.IsNullOrEmpty(v_fuente))
+                if (string.IsNullOrEmpty(v_fuente) || (Uri.TryCreate(v_fuente, UriKind.Absolute, out Uri v_uri) && !v_uri.IsFile))
                 {
                     continue;
                 }

@@ -40,8 +40,9 @@ namespace Dalrazo.Rf.Componentes.Seguimiento
 
             // A timestamp header is written only at the start of a line, tracked by salto.
             if (salto)
-                listener.WriteLine(string.Format("{0} - {1}", DateTime.Now, p_mensaje));
-            listener.Write(p_mensaje);
+                listener.Write(string.Format("{0} - {1}", DateTime.Now, p_mensaje));
+            else
+                listener.Write(p_mensaje);
             // Text ending in a newline means the next write starts a new line.
             salto = p_mensaje.EndsWith(Environment.NewLine);
         }
@@ -58,6 +59,8 @@ namespace Dalrazo.Rf.Componentes.Seguimiento
             // WriteLine always leaves the next write at a line start.
             if (salto)
                 listener.WriteLine(string.Format("{0} - {1}", DateTime.Now, p_mensaje));
+            else
+                listener.WriteLine(p_mensaje);
             salto = true;
         }
     }
