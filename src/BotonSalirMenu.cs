@@ -286,7 +286,8 @@ namespace Dalrazo.Rf
 			limites.Inflate(1, 1);
 			limites.Width += 3;
 			limites.Height += 3;
-			Region = new Region(triangulo(limites));
+			using(GraphicsPath gp = triangulo(limites))
+				Region = new Region(gp);
 		}
 
 		Timer temporizador;

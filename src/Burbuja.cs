@@ -75,9 +75,8 @@ namespace Dalrazo.Rf
                                 // Picture inset 3 px on each side inside the frame.
                                 g1.DrawImage(imagen, Rectangle.Inflate(target, -3, -3));
                                 g1.Restore(state);
-                                // The same rectangle is used as source and destination, so the
-                                // mask is copied at 1:1 scale, not stretched.
-                                g1.DrawImage(Componentes.IU.burbuja_mascara, target, target, GraphicsUnit.Pixel);
+                                // The mask is scaled into target as the frame is, so the two line up.
+                                g1.DrawImage(Componentes.IU.burbuja_mascara, target);
                             }
                             // Pixels left pure magenta after the mask is drawn become transparent.
                             bitmap_1.MakeTransparent(Color.Magenta);

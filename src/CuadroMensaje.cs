@@ -173,20 +173,19 @@ namespace Dalrazo.Rf
         {
             if (alerta == null) throw new ArgumentNullException("alerta");
             string[] botones = new string[] { alerta.Boton1, alerta.Boton2, alerta.Boton3, alerta.Boton4, alerta.Boton5 };
-            // BotonPredeterminado counts all five slots, but the dialog only receives the non-null
-            // buttons, so the null slots before it are subtracted. Example: Boton1 null, Boton2
+            // BotonPredeterminado counts all five slots, but the dialog only receives the non-empty
+            // buttons, so the empty slots before it are subtracted. Example: Boton1 null, Boton2
             // "Sí", Boton3 null, Boton4 "No", BotonPredeterminado 4: Take(3) holds 2 nulls, so the
             // default becomes 2, which is "No" in {"Sí", "No"}.
-            int botonPredeterminado = alerta.BotonPredeterminado - botones.Take(alerta.BotonPredeterminado - 1).Count(b => b == null);
-            // Only null slots are dropped. An empty string still becomes a button, even though the
-            // public callers treat empty text as "no button".
-            string[] botonesUtilizados = botones.Where(b => b != null).ToArray();
+            int botonPredeterminado = alerta.BotonPredeterminado - botones.Take(alerta.BotonPredeterminado - 1).Count(b => string.IsNullOrEmpty(b));
+            // Null and empty slots are dropped, as the public callers treat empty text as "no button".
+            string[] botonesUtilizados = botones.Where(b => !string.IsNullOrEmpty(b)).ToArray();
 
             int resultado = Abrir(alerta.Texto, botonPredeterminado, botonesUtilizados);
             // Maps the dialog's 1-based position among the shown buttons back to the configured
             // slot number. In the example above, pressing "No" (position 2) returns 4. Callers
             // therefore always see slot numbers 1 to 5, whatever gaps the configuration has.
-            resultado = botones.Select((b, i) => new { Numero = i + 1, Boton = b }).Where(b => b.Boton != null).ElementAt(resultado - 1).Numero;
+            resultado = botones.Select((b, i) => new { Numero = i + 1, Boton = b }).Where(b => !string.IsNullOrEmpty(b.Boton)).ElementAt(resultado - 1).Numero;
             return resultado;
         }
 
@@ -195,14 +194,14 @@ namespace Dalrazo.Rf
             if (alerta == null) throw new ArgumentNullException("alerta");
             string[] botones = new string[] { alerta.Boton1, alerta.Boton2, alerta.Boton3, alerta.Boton4, alerta.Boton5 };
             // Same renumbering as the overload without owner: the default slot is shifted down by
-            // the null slots that precede it.
-            int botonPredeterminado = alerta.BotonPredeterminado - botones.Take(alerta.BotonPredeterminado - 1).Count(b => b == null);
-            string[] botonesUtilizados = botones.Where(b => b != null).ToArray();
+            // the empty slots that precede it.
+            int botonPredeterminado = alerta.BotonPredeterminado - botones.Take(alerta.BotonPredeterminado - 1).Count(b => string.IsNullOrEmpty(b));
+            string[] botonesUtilizados = botones.Where(b => !string.IsNullOrEmpty(b)).ToArray();
 
             int resultado = Abrir(owner, alerta.Texto, botonPredeterminado, botonesUtilizados);
             // Translates the pressed position back to the configured slot number, as in the
             // overload without owner.
-            resultado = botones.Select((b, i) => new { Numero = i + 1, Boton = b }).Where(b => b.Boton != null).ElementAt(resultado - 1).Numero;
+            resultado = botones.Select((b, i) => new { Numero = i + 1, Boton = b }).Where(b => !string.IsNullOrEmpty(b.Boton)).ElementAt(resultado - 1).Numero;
             return resultado;
         }
 

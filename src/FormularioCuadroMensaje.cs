@@ -55,6 +55,9 @@ namespace Dalrazo.Rf
                 float razon = Math.Min(dx, dy);
 
                 Font = new Font(Font.FontFamily, Font.Size * razon);
+                // The scaled font is the form's own, so it goes with the form.
+                Font fuenteAjustada = Font;
+                Disposed += (sender, e) => fuenteAjustada.Dispose();
             }
 
             etiquetaMensaje.Text = mensaje;
@@ -146,6 +149,9 @@ namespace Dalrazo.Rf
                 float razon = Math.Min(dx, dy);
 
                 Font = new Font(Font.FontFamily, Font.Size * razon);
+                // The scaled font is the form's own, so it goes with the form.
+                Font fuenteAjustada = Font;
+                Disposed += (sender, e) => fuenteAjustada.Dispose();
             }
 
             etiquetaMensaje.Text = mensaje;

@@ -48,6 +48,9 @@ namespace Dalrazo.Rf
                 float razon = Math.Min(dx, dy);
 
                 Font = new Font(Font.FontFamily, Font.Size * razon);
+                // The scaled font is the form's own, so it goes with the form.
+                Font fuenteAjustada = Font;
+                Disposed += (sender, e) => fuenteAjustada.Dispose();
 
                 // Spinner geometry scales by the same ratio, truncated to int. At ratio 2, 24
                 // spokes become 48.

@@ -252,12 +252,12 @@ namespace Dalrazo.Rf.Componentes
          // 
          this.textoAnyo.Location = new System.Drawing.Point(160, 7);
          this.textoAnyo.Maximum = new decimal(new int[] {
-            2049,
+            9999,
             0,
             0,
             0});
          this.textoAnyo.Minimum = new decimal(new int[] {
-            1950,
+            1,
             0,
             0,
             0});

@@ -103,6 +103,12 @@ namespace Dalrazo.Rf.Tests
             });
             Assert.Equal(DialogResult.OK, FormularioFecha.Abrir(ref v_fecha));
             Assert.Equal(new DateTime(2023, 2, 28), v_fecha);
+
+            // Any year of the calendar opens, such as a birth date.
+            v_fecha = new DateTime(1940, 5, 3);
+            Dialogos.Pulsar("Aceptar");
+            Assert.Equal(DialogResult.OK, FormularioFecha.Abrir(ref v_fecha));
+            Assert.Equal(new DateTime(1940, 5, 3), v_fecha);
         }
     }
 }
