@@ -139,7 +139,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			// Parameter positions are shifted by one because argument 0 of an instance constructor
 			// is the object itself. A delegate parameter at Position 2 is therefore loaded as
 			// argument 3.
-			var v_constructor = new Constructor(System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.FamANDAssem, System.Reflection.CallingConventions.Standard, v_enumerador.builder, p_parametros.Select(p_parametro => p_parametro.ParameterType).ToArray(), this_ =>
+			var v_constructor = new Constructor(System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig, System.Reflection.CallingConventions.Standard, v_enumerador.builder, p_parametros.Select(p_parametro => p_parametro.ParameterType).ToArray(), this_ =>
 			Sentencia.Nop()
 			.Luego(p_parametros.Zip(v_campos, (p_parametro, p_campo) => Sentencia.Asignacion(Expresion.Campo(this_, p_campo), Expresion.Parametro(p_parametro, p_parametro.Position + 1))))
 			.Luego(Sentencia.Asignacion(Expresion.Campo(this_, v_estado), Expresion.Entero(0)))
@@ -152,19 +152,19 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 
 			// This is the explicit IEnumerator.Current, typed object. The generic Current below
 			// returns the same field typed as the element, so both always agree.
-			v_enumerador.Insertar(new Propiedad("Current", 0, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.VtableLayoutMask | System.Reflection.MethodAttributes.SpecialName, typeof(object), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(typeof(System.Collections.IEnumerator).GetProperty("Current").GetGetMethod())));
+			v_enumerador.Insertar(new Propiedad("Current", System.Reflection.PropertyAttributes.None, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.NewSlot | System.Reflection.MethodAttributes.SpecialName, typeof(object), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(typeof(System.Collections.IEnumerator).GetProperty("Current").GetGetMethod())));
 
 			// Reset is not supported. A fresh enumerator from GetEnumerator is the only way to
 			// restart.
-			v_enumerador.Insertar(new Metodo("Reset", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask | System.Reflection.MethodAttributes.NewSlot, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Throw(Expresion.Instancia(typeof(NotSupportedException))).Luego(Sentencia.Return())));
+			v_enumerador.Insertar(new Metodo("Reset", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot | System.Reflection.MethodAttributes.NewSlot, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Throw(Expresion.Instancia(typeof(NotSupportedException))).Luego(Sentencia.Return())));
 
-			v_enumerador.Insertar(new Propiedad("Current", 0, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.VtableLayoutMask | System.Reflection.MethodAttributes.SpecialName, v_tipoItem, DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(v_tipoEnumerador.GetProperty("Current").GetGetMethod())));
+			v_enumerador.Insertar(new Propiedad("Current", System.Reflection.PropertyAttributes.None, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.NewSlot | System.Reflection.MethodAttributes.SpecialName, v_tipoItem, DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(v_tipoEnumerador.GetProperty("Current").GetGetMethod())));
 
 			CrearMetodo__IEnumerator_MoveNext(p_tipos, p_nombreFuncion, p_tipoResultado, p_parametros, p_tipoElemento, v_enumerador, v_campos, v_estado, v_current, v_comando, v_dataReader, p_config);
 
 			// Only the generic GetEnumerator is supported. Non-generic enumeration through
 			// IEnumerable throws NotSupportedException.
-			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, typeof(System.Collections.IEnumerator), DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, typeof(System.Collections.IEnumerator), DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			Sentencia.Throw(Expresion.Instancia(typeof(NotSupportedException)))
 			.Luego(Sentencia.Return())
 			));
@@ -172,14 +172,14 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			// Each call returns a new enumerator built from the captured arguments. That
 			// enumerator starts in state 0, so every foreach runs the procedure again on the same
 			// transaction instead of sharing a reader.
-			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, v_tipoEnumerador, DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, v_tipoEnumerador, DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			 Sentencia.Return(Expresion.Instancia(v_constructor, v_campos.Select(p_campo => Expresion.Campo(this_, p_campo)).ToArray()))
 			).Sobrecarga(v_tipoEnumerable.GetMethod("GetEnumerator")));
 
 			// The reader is released before the command that produced it. Both fields are set to
 			// null afterwards, so a second Dispose, or a Dispose before the first MoveNext, skips
 			// the release calls and only writes the closing trace line.
-			v_enumerador.Insertar(new Metodo("Dispose", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			v_enumerador.Insertar(new Metodo("Dispose", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			 Sentencia.Si(Expresion.No(Expresion.Igual(Expresion.Campo(this_, v_dataReader), Expresion.Nulo))
 			  , Sentencia.Llamada(Expresion.Campo(this_, v_dataReader), nameof(IDisposable.Dispose), typeof(IDisposable))
 			  .Luego(Sentencia.Asignacion(Expresion.Campo(this_, v_dataReader), Expresion.Nulo)))
@@ -211,14 +211,14 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			// The generated MoveNext is a two-state machine. Field estado_ is 0 until the first
 			// call creates, binds and executes the command. It is then set to 1, so later calls
 			// only advance the reader that was stored in the fields.
-			p_enumerador.Insertar(new Metodo("MoveNext", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, typeof(bool), DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			p_enumerador.Insertar(new Metodo("MoveNext", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, typeof(bool), DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			Sentencia.Si(Expresion.Igual(Expresion.Campo(this_, p_estado), Expresion.Entero(0))
 			// Primera llamada: crear y ejecutar el comando
 			, Sentencia.Asignacion(v_transaccion, Expresion.Campo(this_, p_campos[0]))
 			.Luego(Sentencia.Asignacion(v_comando, Expresion.Llamada(Expresion.Propiedad(v_transaccion, nameof(IDbTransaction.Connection), typeof(IDbTransaction)), nameof(IDbConnection.CreateCommand), typeof(IDbConnection))))
 			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.Connection), typeof(IDbCommand)), Expresion.Propiedad(v_transaccion, nameof(IDbTransaction.Connection), typeof(IDbTransaction))))
 			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.Transaction), typeof(IDbCommand)), v_transaccion))
-			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandType), typeof(IDbCommand)), Expresion.Entero(4 /* StoredProcedure*/)))
+			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandType), typeof(IDbCommand)), Expresion.Entero((int)CommandType.StoredProcedure)))
 			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandText), typeof(IDbCommand)), Expresion.Texto(p_nombreFuncion)))
 			.Luego(Sentencia.Asignacion(v_coleccionParametros, Expresion.Propiedad(v_comando, nameof(IDbCommand.Parameters), typeof(IDbCommand))))
 			.Luego(v_parametros.Select(p_parametro => Sentencia.Asignacion(p_parametro.ParametroBd, Expresion.Llamada(v_comando, nameof(IDbCommand.CreateParameter), typeof(IDbCommand)))
@@ -271,7 +271,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			var v_propiedades = v_tipos.SelectMany(p_tipoElemento => p_tipoElemento.GetProperties()).ToArray();
 			var v_campos = v_propiedades.Select(p_propiedad => v_tipo.DefinirCampo("_" + p_propiedad.Name, p_propiedad.PropertyType, System.Reflection.FieldAttributes.Private)).ToArray();
 
-			v_tipo.Insertar(new Constructor(System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.SpecialName | System.Reflection.MethodAttributes.RTSpecialName, System.Reflection.CallingConventions.HasThis, v_tipo.builder, v_propiedades.Select(p_propiedad => p_propiedad.PropertyType).ToArray(), this_ =>
+			v_tipo.Insertar(new Constructor(System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.SpecialName | System.Reflection.MethodAttributes.RTSpecialName, System.Reflection.CallingConventions.HasThis, v_tipo.builder, v_propiedades.Select(p_propiedad => p_propiedad.PropertyType).ToArray(), this_ =>
 			  Sentencia.Nop()
 			  .Luego(v_campos.Select((p_campo, p_indice) => new { Parametro = Expresion.Parametro(p_indice + 1, p_campo.Nombre, p_campo.Tipo, Direccion.Entrada), Campo = Expresion.Campo(this_, p_campo) })
 			  .Select(p_par => Sentencia.Asignacion(p_par.Campo, p_par.Parametro)))
@@ -280,7 +280,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 
 			// Each getter only returns its field, so an element's values are fixed when it is
 			// constructed.
-			v_tipo.Insertar(v_propiedades.Zip(v_campos, (p_info, p_campo) => new { Nombre = p_info.Name, Campo = p_campo }).Select(p_par => new Propiedad(p_par.Nombre, 0, new Metodo("get_" + p_par.Nombre, System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.SpecialName | System.Reflection.MethodAttributes.VtableLayoutMask, p_par.Campo.Tipo, DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, p_par.Campo))))));
+			v_tipo.Insertar(v_propiedades.Zip(v_campos, (p_info, p_campo) => new { Nombre = p_info.Name, Campo = p_campo }).Select(p_par => new Propiedad(p_par.Nombre, System.Reflection.PropertyAttributes.None, new Metodo("get_" + p_par.Nombre, System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.SpecialName | System.Reflection.MethodAttributes.NewSlot, p_par.Campo.Tipo, DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, p_par.Campo))))));
 		}
 
 		private static MetodoDinamico CrearMetodoEnumerableSql(System.Collections.Generic.IDictionary<System.Type, IDescriptorTipo> p_tipos, Delegate p_sql, Type p_tipoDelegado, System.Reflection.MethodInfo p_especificacionMetodo, Type p_tipoResultado, System.Reflection.ParameterInfo[] p_parametros, Funcion.Config p_config)
@@ -326,7 +326,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			var v_current = v_enumerador.DefinirCampo("current_", v_tipoItem, System.Reflection.FieldAttributes.Private);
 			var v_comando = v_enumerador.DefinirCampo("command_", typeof(IDbCommand), System.Reflection.FieldAttributes.Private);
 			var v_dataReader = v_enumerador.DefinirCampo("dataReader_", typeof(IDataReader), System.Reflection.FieldAttributes.Private);
-			var v_constructor = new Constructor(System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.FamANDAssem, System.Reflection.CallingConventions.Standard, v_enumerador.builder, p_parametros.Select(p_parametro => p_parametro.ParameterType).ToArray(), this_ =>
+			var v_constructor = new Constructor(System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig, System.Reflection.CallingConventions.Standard, v_enumerador.builder, p_parametros.Select(p_parametro => p_parametro.ParameterType).ToArray(), this_ =>
 			Sentencia.Nop()
 			.Luego(p_parametros.Zip(v_campos, (p_parametro, p_campo) => Sentencia.Asignacion(Expresion.Campo(this_, p_campo), Expresion.Parametro(p_parametro, p_parametro.Position + 1))))
 			.Luego(Sentencia.Asignacion(Expresion.Campo(this_, v_estado), Expresion.Entero(0)))
@@ -337,24 +337,24 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			);
 			v_enumerador.Insertar(v_constructor);
 
-			v_enumerador.Insertar(new Propiedad("Current", 0, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.VtableLayoutMask | System.Reflection.MethodAttributes.SpecialName, typeof(object), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(typeof(System.Collections.IEnumerator).GetProperty("Current").GetGetMethod())));
+			v_enumerador.Insertar(new Propiedad("Current", System.Reflection.PropertyAttributes.None, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.NewSlot | System.Reflection.MethodAttributes.SpecialName, typeof(object), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(typeof(System.Collections.IEnumerator).GetProperty("Current").GetGetMethod())));
 
-			v_enumerador.Insertar(new Metodo("Reset", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Throw(Expresion.Instancia(typeof(NotSupportedException))).Luego(Sentencia.Return())));
+			v_enumerador.Insertar(new Metodo("Reset", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Throw(Expresion.Instancia(typeof(NotSupportedException))).Luego(Sentencia.Return())));
 
-			v_enumerador.Insertar(new Propiedad("Current", 0, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.VtableLayoutMask | System.Reflection.MethodAttributes.SpecialName, v_tipoItem, DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(v_tipoEnumerador.GetProperty("Current").GetGetMethod())));
+			v_enumerador.Insertar(new Propiedad("Current", System.Reflection.PropertyAttributes.None, new Metodo("get_Current", System.Reflection.MethodAttributes.Private | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.NewSlot | System.Reflection.MethodAttributes.SpecialName, v_tipoItem, DefinicionParametroMetodo.ParametrosVacios, this_ => Sentencia.Return(Expresion.Campo(this_, v_current))).Sobrecarga(v_tipoEnumerador.GetProperty("Current").GetGetMethod())));
 
 			CrearMetodo__IEnumerator_MoveNextSql(p_tipos, p_nombreFuncion, p_tipoResultado, p_parametros, p_sql, p_tipoElemento, v_enumerador, v_campos, v_estado, v_current, v_comando, v_dataReader);
 
-			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, typeof(System.Collections.IEnumerator), DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, typeof(System.Collections.IEnumerator), DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			Sentencia.Throw(Expresion.Instancia(typeof(NotSupportedException)))
 			.Luego(Sentencia.Return())
 			));
 
-			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, v_tipoEnumerador, DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			v_enumerador.Insertar(new Metodo("GetEnumerator", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, v_tipoEnumerador, DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			 Sentencia.Return(Expresion.Instancia(v_constructor, v_campos.Select(p_campo => Expresion.Campo(this_, p_campo)).ToArray()))
 			).Sobrecarga(v_tipoEnumerable.GetMethod("GetEnumerator")));
 
-			v_enumerador.Insertar(new Metodo("Dispose", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			v_enumerador.Insertar(new Metodo("Dispose", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, typeof(void), DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			 Sentencia.Si(Expresion.No(Expresion.Igual(Expresion.Campo(this_, v_dataReader), Expresion.Nulo))
 			  , Sentencia.Llamada(Expresion.Campo(this_, v_dataReader), nameof(IDisposable.Dispose), typeof(IDisposable))
 			  .Luego(Sentencia.Asignacion(Expresion.Campo(this_, v_dataReader), Expresion.Nulo)))
@@ -383,7 +383,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			var v_parametros = p_parametros.Skip(1).Zip(p_campos.Skip(1), (p_parametro, p_campo) => new { Parametro = p_parametro, Campo = p_campo, ParametroBd = new Variable(typeof(IDataParameter)), Descriptor = ObtenerDescriptor(p_tipos, p_parametro.ParameterType) }).Zip(v_parametrosSql, (p, p_parametroSql) => new { Parametro = p.Parametro, Nombre = p_parametroSql.Name, Campo = p.Campo, ParametroBd = p.ParametroBd, Descriptor = p.Descriptor }).ToArray();
 			var v_resultado = new Variable(typeof(bool));
 
-			p_enumerador.Insertar(new Metodo("MoveNext", System.Reflection.MethodAttributes.FamANDAssem | System.Reflection.MethodAttributes.Family | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.VtableLayoutMask, typeof(bool), DefinicionParametroMetodo.ParametrosVacios, this_ =>
+			p_enumerador.Insertar(new Metodo("MoveNext", System.Reflection.MethodAttributes.Public | System.Reflection.MethodAttributes.HideBySig | System.Reflection.MethodAttributes.Virtual | System.Reflection.MethodAttributes.Final | System.Reflection.MethodAttributes.NewSlot, typeof(bool), DefinicionParametroMetodo.ParametrosVacios, this_ =>
 			Sentencia.Si(Expresion.Igual(Expresion.Campo(this_, p_estado), Expresion.Entero(0))
 			// Primera llamada: crear y ejecutar el comando
 			, Sentencia.Asignacion(v_transaccion, Expresion.Campo(this_, p_campos[0]))
@@ -391,7 +391,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			.Luego(Sentencia.Asignacion(v_comando, Expresion.Llamada(Expresion.Propiedad(v_transaccion, nameof(IDbTransaction.Connection), typeof(IDbTransaction)), nameof(IDbConnection.CreateCommand), typeof(IDbConnection))))
 			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.Connection), typeof(IDbCommand)), Expresion.Propiedad(v_transaccion, nameof(IDbTransaction.Connection), typeof(IDbTransaction))))
 			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.Transaction), typeof(IDbCommand)), v_transaccion))
-			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandType), typeof(IDbCommand)), Expresion.Entero(1 /* Text*/)))
+			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandType), typeof(IDbCommand)), Expresion.Entero((int)CommandType.Text)))
 			.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandText), typeof(IDbCommand)), v_sql))
 			.Luego(Sentencia.Asignacion(v_coleccionParametros, Expresion.Propiedad(v_comando, nameof(IDbCommand.Parameters), typeof(IDbCommand))))
 			.Luego(v_parametros.Select(p_parametro => Sentencia.Asignacion(p_parametro.ParametroBd, Expresion.Llamada(v_comando, nameof(IDbCommand.CreateParameter), typeof(IDbCommand)))
@@ -471,7 +471,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 				// Inicializar el comando
 				Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.Connection), typeof(IDbCommand)), Expresion.Propiedad(v_transaccion, nameof(IDbTransaction.Connection), typeof(IDbTransaction)))
 				.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.Transaction), typeof(IDbCommand)), v_transaccion))
-				.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandType), typeof(IDbCommand)), Expresion.Entero(4 /* StoredProcedure */)))
+				.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandType), typeof(IDbCommand)), Expresion.Entero((int)CommandType.StoredProcedure)))
 				.Luego(Sentencia.Asignacion(Expresion.Propiedad(v_comando, nameof(IDbCommand.CommandText), typeof(IDbCommand)), Expresion.Texto(p_nombreFuncion)))
 				.Luego(Sentencia.Asignacion(v_coleccionParametros, Expresion.Propiedad(v_comando, nameof(IDbCommand.Parameters), typeof(IDbCommand))))
 				// Añadir parámetro resultado

@@ -201,7 +201,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Acción
 			Constructor v_constructor =
 				new Constructor(
-					MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.HideBySig,
+					MethodAttributes.Public | MethodAttributes.HideBySig,
 					CallingConventions.Standard,
 					v_enumerador.builder,
 					p_parametros.Select(p_parametro => p_parametro.ParameterType).ToArray(),
@@ -227,7 +227,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 					new Metodo("get_Current",
 						MethodAttributes.Private | MethodAttributes.SpecialName |
 						MethodAttributes.HideBySig | MethodAttributes.Final |
-						MethodAttributes.Virtual | MethodAttributes.VtableLayoutMask,
+						MethodAttributes.Virtual | MethodAttributes.NewSlot,
 						typeof(Object),
 						DefinicionParametroMetodo.ParametrosVacios,
 						p_this => Sentencia
@@ -237,8 +237,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			// has to come from GetEnumerator<T> or from a new call.
 			v_enumerador.Insertar(
 				new Metodo("Reset",
-					MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual |
-					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+					MethodAttributes.Public | MethodAttributes.Virtual |
+					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 					typeof(void),
 					DefinicionParametroMetodo.ParametrosVacios,
 					p_this => Sentencia
@@ -252,7 +252,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 					new Metodo("get_Current",
 						MethodAttributes.Private | MethodAttributes.SpecialName |
 						MethodAttributes.HideBySig | MethodAttributes.Final |
-						MethodAttributes.Virtual | MethodAttributes.VtableLayoutMask,
+						MethodAttributes.Virtual | MethodAttributes.NewSlot,
 						v_tipoItem,
 						DefinicionParametroMetodo.ParametrosVacios,
 						p_this => Sentencia
@@ -267,8 +267,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Métodos y propiedades de la interfaz IEnumerable
 			v_enumerador.Insertar(
 				new Metodo("GetEnumerator",
-					MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+					MethodAttributes.Public | MethodAttributes.Virtual |
+					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 					typeof(IEnumerator),
 					DefinicionParametroMetodo.ParametrosVacios,
 					p_this => Sentencia
@@ -281,8 +281,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			// procedure again, because the new instance starts with estado_ at 0.
 			v_enumerador.Insertar(
 				new Metodo("GetEnumerator",
-				MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+				MethodAttributes.Public | MethodAttributes.Virtual |
+				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 				v_tipoEnumerador,
 				DefinicionParametroMetodo.ParametrosVacios,
 				p_this => Sentencia
@@ -296,8 +296,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			// line again.
 			v_enumerador.Insertar(
 				new Metodo("Dispose",
-				MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+				MethodAttributes.Public | MethodAttributes.Virtual |
+				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 				typeof(void),
 				DefinicionParametroMetodo.ParametrosVacios,
 				p_this => Sentencia
@@ -358,8 +358,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Acción
 			p_enumerador.Insertar(
 				new Metodo("MoveNext",
-					MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+					MethodAttributes.Public | MethodAttributes.Virtual |
+					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 					typeof(Boolean),
 					DefinicionParametroMetodo.ParametrosVacios,
 					p_this =>
@@ -481,7 +481,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Constructor
 			v_tipo.Insertar(
 				new Constructor(
-						MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.HideBySig | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName,
+						MethodAttributes.Public | MethodAttributes.HideBySig | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName,
 						CallingConventions.HasThis,
 						v_tipo.builder,
 						v_propiedades.Select(p_propiedad => p_propiedad.PropertyType).ToArray(),
@@ -498,8 +498,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 				.Select(p_par =>
 					new Propiedad(p_par.Nombre, System.Reflection.PropertyAttributes.None,
 						new Metodo("get_" + p_par.Nombre,
-							MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-							MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask | MethodAttributes.SpecialName,
+							MethodAttributes.Public | MethodAttributes.Virtual |
+							MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot | MethodAttributes.SpecialName,
 							p_par.Campo.Tipo,
 							DefinicionParametroMetodo.ParametrosVacios,
 							p_this => Sentencia.Return(Expresion.Campo(p_this, p_par.Campo)))))
@@ -588,7 +588,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Acción
 			Constructor v_constructor =
 				new Constructor(
-					MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.HideBySig,
+					MethodAttributes.Public | MethodAttributes.HideBySig,
 					CallingConventions.Standard,
 					v_enumerador.builder,
 					p_parametros.Select(p_parametro => p_parametro.ParameterType).ToArray(),
@@ -611,7 +611,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 					new Metodo("get_Current",
 						MethodAttributes.Private | MethodAttributes.SpecialName |
 						MethodAttributes.HideBySig | MethodAttributes.Final |
-						MethodAttributes.Virtual | MethodAttributes.VtableLayoutMask,
+						MethodAttributes.Virtual | MethodAttributes.NewSlot,
 						typeof(Object),
 						DefinicionParametroMetodo.ParametrosVacios,
 						p_this => Sentencia
@@ -619,8 +619,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 						.Sobrecarga(typeof(IEnumerator).GetProperty("Current").GetGetMethod())));
 			v_enumerador.Insertar(
 				new Metodo("Reset",
-					MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+					MethodAttributes.Public | MethodAttributes.Virtual |
+					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 					typeof(void),
 					DefinicionParametroMetodo.ParametrosVacios,
 					p_this => Sentencia
@@ -634,7 +634,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 					new Metodo("get_Current",
 						MethodAttributes.Private | MethodAttributes.SpecialName |
 						MethodAttributes.HideBySig | MethodAttributes.Final |
-						MethodAttributes.Virtual | MethodAttributes.VtableLayoutMask,
+						MethodAttributes.Virtual | MethodAttributes.NewSlot,
 						v_tipoItem,
 						DefinicionParametroMetodo.ParametrosVacios,
 						p_this => Sentencia
@@ -649,8 +649,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Métodos y propiedades de la interfaz IEnumerable
 			v_enumerador.Insertar(
 				new Metodo("GetEnumerator",
-					MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+					MethodAttributes.Public | MethodAttributes.Virtual |
+					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 					typeof(IEnumerator),
 					DefinicionParametroMetodo.ParametrosVacios,
 					p_this => Sentencia
@@ -661,8 +661,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Métodos y propiedades de la interfaz IEnumerable<>
 			v_enumerador.Insertar(
 				new Metodo("GetEnumerator",
-				MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+				MethodAttributes.Public | MethodAttributes.Virtual |
+				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 				v_tipoEnumerador,
 				DefinicionParametroMetodo.ParametrosVacios,
 				p_this => Sentencia
@@ -673,8 +673,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region IDisposable
 			v_enumerador.Insertar(
 				new Metodo("Dispose",
-				MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+				MethodAttributes.Public | MethodAttributes.Virtual |
+				MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 				typeof(void),
 				DefinicionParametroMetodo.ParametrosVacios,
 				p_this => Sentencia
@@ -723,8 +723,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 			#region Acción
 			p_enumerador.Insertar(
 				new Metodo("MoveNext",
-					MethodAttributes.Family | MethodAttributes.FamANDAssem | MethodAttributes.Virtual |
-					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.VtableLayoutMask,
+					MethodAttributes.Public | MethodAttributes.Virtual |
+					MethodAttributes.HideBySig | MethodAttributes.Final | MethodAttributes.NewSlot,
 					typeof(Boolean),
 					DefinicionParametroMetodo.ParametrosVacios,
 					p_this =>
