@@ -68,9 +68,9 @@ namespace Dalrazo.Rf.Componentes.Bd
         public ConstructorBuilder Generar(TypeBuilder p_tipo)
         {
             builder = p_tipo.DefineConstructor(atributos, convencionLlamada, Parametros);
-            ILGenerator v_parser = builder.GetILGenerator();
+            ILGenerator v_codigo = builder.GetILGenerator();
             This v_this = Expresion.This(p_tipo);
-            cuerpo(v_this).Generar(v_parser);
+            cuerpo(v_this).Generar(v_codigo);
             return builder;
         }
     }
@@ -100,7 +100,7 @@ namespace Dalrazo.Rf.Componentes.Bd
         {
             // Always assigns DbType first. Precision and Scale are added only when a SizeAttribute
             // is present.
-            ISentencia v_dbType =
+            ISentencia v_sentencia =
                 Sentencia.Asignacion(
                     Expresion.Propiedad(p_parametroBd, "DbType", typeof(IDataParameter)),
                     Expresion.Entero((int)p_dbType));
@@ -108,10 +108,10 @@ namespace Dalrazo.Rf.Componentes.Bd
             if (v_tamano != null)
             {
                 // Emission order is DbType, then Precision, then Scale.
-                v_dbType =
+                v_sentencia =
                     Sentencia.Luego(
                         Sentencia.Luego(
-                            v_dbType,
+                            v_sentencia,
                             Sentencia.Asignacion(
                                 Expresion.Propiedad(p_parametroBd, "Precision", typeof(IDbDataParameter)),
                                 Expresion.Entero(v_tamano.NumericPrecision))),
@@ -119,7 +119,7 @@ namespace Dalrazo.Rf.Componentes.Bd
                             Expresion.Propiedad(p_parametroBd, "Scale", typeof(IDbDataParameter)),
                             Expresion.Entero(v_tamano.NumericScale)));
             }
-            return v_dbType;
+            return v_sentencia;
         }
     }
 

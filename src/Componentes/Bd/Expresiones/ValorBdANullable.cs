@@ -36,28 +36,27 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
 
         public void Obtener(ILGenerator p_codigo)
         {
-            Label etiquetaNulo;
+            Label etiquetaConversion;
             Label etiquetaSalida;
             LocalBuilder variable;
 
             // The source expression is emitted twice, once for the DBNull test and once for the
             // conversion, so it must have no side effects.
             this.valor.Obtener(p_codigo);
-            etiquetaNulo = p_codigo.DefineLabel();
+            etiquetaConversion = p_codigo.DefineLabel();
             etiquetaSalida = p_codigo.DefineLabel();
             p_codigo.Emit(OpCodes.Ldsfld, typeof(DBNull).GetField("Value"));
             // Ceq compares references, which works because DBNull.Value is a singleton.
             p_codigo.Emit(OpCodes.Ceq);
-            // The label name is misleading: the jump is taken when the value is not DBNull, and
-            // leads to the conversion path.
-            p_codigo.Emit(OpCodes.Brfalse, etiquetaNulo);
+            // A value that is not DBNull jumps to the conversion path.
+            p_codigo.Emit(OpCodes.Brfalse, etiquetaConversion);
             // The local stays default-initialised, so it yields a Nullable<T> with no value.
             variable = p_codigo.DeclareLocal(typeof(Nullable<T>));
             p_codigo.Emit(OpCodes.Ldloca, variable);
             p_codigo.Emit(OpCodes.Initobj, typeof(Nullable<T>));
             p_codigo.Emit(OpCodes.Ldloc, variable);
             p_codigo.Emit(OpCodes.Br, etiquetaSalida);
-            p_codigo.MarkLabel(etiquetaNulo);
+            p_codigo.MarkLabel(etiquetaConversion);
             this.valor.Obtener(p_codigo);
             // The conversion method must take the loaded value and return T, to match the
             // Nullable<T>(T) constructor.

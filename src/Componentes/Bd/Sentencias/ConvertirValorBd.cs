@@ -22,14 +22,14 @@ namespace Dalrazo.Rf.Componentes.Bd.Sentencias
         /// </summary>
         public void Generar(ILGenerator p_codigo)
         {
-            Label esNull = p_codigo.DefineLabel();
+            Label noEsNull = p_codigo.DefineLabel();
             Label esFin = p_codigo.DefineLabel();
             // Dup keeps a copy of the value for the conversion call once the comparison has
             // consumed the other copy.
             p_codigo.Emit(OpCodes.Dup);
             p_codigo.Emit(OpCodes.Ldsfld, typeof(DBNull).GetField("Value"));
             p_codigo.Emit(OpCodes.Ceq);
-            p_codigo.Emit(OpCodes.Brfalse_S, esNull);
+            p_codigo.Emit(OpCodes.Brfalse_S, noEsNull);
             // Drops the duplicated value, because this path loads an empty Nullable<T> from a
             // zero-initialized local instead.
             p_codigo.Emit(OpCodes.Pop);
@@ -39,7 +39,7 @@ namespace Dalrazo.Rf.Componentes.Bd.Sentencias
             p_codigo.Emit(OpCodes.Ldloc, local);
             p_codigo.Emit(OpCodes.Br_S, esFin);
  
-            p_codigo.MarkLabel(esNull);
+            p_codigo.MarkLabel(noEsNull);
             p_codigo.Emit(OpCodes.Call, metodo);
             p_codigo.Emit(OpCodes.Newobj, typeof(Nullable<T>).GetConstructor(new Type[] { typeof(T) }));
  
