@@ -77,12 +77,9 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
 
         public static ValorInstanciaConstructor Instancia(Constructor p_constructor, params IExpresion[] p_parametros)
         {
-            Type[] tipos;
             ValorInstanciaConstructor instancia;
 
-            // The computed types are not used; the constructor is resolved through its builder
-            // when the IL is emitted.
-            tipos = p_parametros == null ? Type.EmptyTypes : p_parametros.Select(p_valor => p_valor.Tipo).ToArray();
+            // The constructor is resolved through its builder when the IL is emitted.
             instancia = new ValorInstanciaConstructor(p_parametros, p_constructor);
 
             return instancia;
@@ -90,14 +87,9 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
 
         public static ValorInstanciaTipo Instancia(Type p_tipo, params IExpresion[] p_parametros)
         {
-            Type[] tipos;
-            ConstructorInfo constructor;
             ValorInstanciaTipo instancia;
 
-            // The constructor found here is discarded; ValorInstanciaTipo looks it up again when
-            // it emits.
-            tipos = p_parametros == null ? Type.EmptyTypes : p_parametros.Select(p_valor => p_valor.Tipo).ToArray();
-            constructor = p_tipo.GetConstructor(tipos);
+            // ValorInstanciaTipo looks the constructor up when it emits.
             instancia = new ValorInstanciaTipo(p_parametros, p_tipo);
 
             return instancia;

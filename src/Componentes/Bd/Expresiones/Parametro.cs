@@ -157,9 +157,7 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
         /// </summary>
         public T ObtenerAtributo<T>()
         {
-            T atributo = this.atributos.ObtenerAtributo<T>();
-
-            return (atributo);
+            return this.atributos.ObtenerAtributo<T>();
         }
 
         public void ObtenerDireccion(ILGenerator p_codigo)

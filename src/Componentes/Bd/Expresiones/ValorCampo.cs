@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Reflection.Emit;
 
 namespace Dalrazo.Rf.Componentes.Bd.Expresiones
@@ -37,7 +36,7 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
             // Loads the address of the owner, not its value, so fields of value-type owners are
             // read in place.
             this.enlace.ObtenerDireccion(p_codigo);
-            p_codigo.Emit(OpCodes.Ldfld, (FieldInfo)this.campo.builder);
+            p_codigo.Emit(OpCodes.Ldfld, this.campo.builder);
         }
 
         public void Establecer(IExpresion p_valor, ILGenerator p_codigo)
@@ -46,7 +45,7 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
             // loaded in that order.
             this.enlace.ObtenerDireccion(p_codigo);
             p_valor.Obtener(p_codigo);
-            p_codigo.Emit(OpCodes.Stfld, (FieldInfo)this.campo.builder);
+            p_codigo.Emit(OpCodes.Stfld, this.campo.builder);
         }
 
         /// <summary>
@@ -56,7 +55,7 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
         public void ObtenerDireccion(ILGenerator p_codigo)
         {
             this.enlace.Obtener(p_codigo);
-            p_codigo.Emit(OpCodes.Ldflda, (FieldInfo)this.campo.builder);
+            p_codigo.Emit(OpCodes.Ldflda, this.campo.builder);
         }
 
         #endregion

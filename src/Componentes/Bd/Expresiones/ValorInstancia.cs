@@ -41,7 +41,7 @@ namespace Dalrazo.Rf.Componentes.Bd.Expresiones
             foreach (IExpresion parametro in this.parametros)
                 parametro.Obtener(p_codigo);
             // The builder must already be defined by the time the IL is emitted.
-            p_codigo.Emit(OpCodes.Newobj, (ConstructorInfo)constructor.builder);
+            p_codigo.Emit(OpCodes.Newobj, constructor.builder);
         }
 
         #endregion
