@@ -98,19 +98,19 @@ namespace Dalrazo.Rf
         public static Rectangle BestFit(Rectangle marco, Size objeto)
         {
             // Find the larger of the widths and heights
-            float aspectoObjeto = (float) objeto.Width;
-            float aspectoObjetoAltura = (float) objeto.Height;
-            float maxRatio = Math.Max(aspectoObjeto / marco.Width, aspectoObjetoAltura / marco.Height);
+            float anchoObjeto = objeto.Width;
+            float altoObjeto = objeto.Height;
+            float maxRatio = Math.Max(anchoObjeto / marco.Width, altoObjeto / marco.Height);
 
             // Scale the dimensions by that ratio
-            aspectoObjeto /= maxRatio;
-            aspectoObjetoAltura /= maxRatio;
+            anchoObjeto /= maxRatio;
+            altoObjeto /= maxRatio;
 
             // Calculate the X and Y coords to center the image
-            float x = marco.X + (marco.Width - aspectoObjeto) / 2;
-            float y = marco.Y + (marco.Height - aspectoObjetoAltura) / 2;
+            float x = marco.X + (marco.Width - anchoObjeto) / 2;
+            float y = marco.Y + (marco.Height - altoObjeto) / 2;
 
-            return new Rectangle((int) x, (int) y, (int) aspectoObjeto, (int) aspectoObjetoAltura);
+            return new Rectangle((int) x, (int) y, (int) anchoObjeto, (int) altoObjeto);
         }
 
         protected override void Dispose(bool disposing)
