@@ -120,7 +120,7 @@ namespace Dalrazo.Rf
 			}
 
 			// Truncates rather than rounds, so grey 0.5 becomes 127.
-			return Color.FromArgb((int)(red * 255), (int)(green * 255), (int)(blue * 255));
+			return Color.FromArgb((int)(red * maxRGB), (int)(green * maxRGB), (int)(blue * maxRGB));
 		}
 
 		// Constants for RGB values

@@ -14,10 +14,6 @@ namespace Dalrazo.Rf
     /// </summary>
     internal class FormularioCuadroMensaje : Form
     {
-        private const int AW_HIDE = 0x00010000;
-        private const int AW_ACTIVATE = 0x00020000;
-        private const int AW_BLEND = 0x00080000;
-
         private Panel panel1;
         private Boton boton1;
         private Boton boton2;
@@ -214,7 +210,7 @@ namespace Dalrazo.Rf
             {
                 // Fades in over 100 ms, skipped in remote sessions. Children are invalidated so
                 // they repaint once the blend ends.
-                WinApi.AnimateWindow(Handle, 100, AW_ACTIVATE | AW_BLEND);
+                WinApi.AnimateWindow(Handle, 100, WinApi.AW_ACTIVATE | WinApi.AW_BLEND);
                 Invalidate(true);
             }
         }
@@ -228,7 +224,7 @@ namespace Dalrazo.Rf
             {
                 if (e.Cancel)
                     return;
-                WinApi.AnimateWindow(Handle, 100, AW_HIDE | AW_BLEND);
+                WinApi.AnimateWindow(Handle, 100, WinApi.AW_HIDE | WinApi.AW_BLEND);
             }
         }
 
