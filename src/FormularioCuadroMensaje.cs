@@ -195,10 +195,9 @@ namespace Dalrazo.Rf
 
         private EventHandler CrearEventoBoton(int numeroBoton)
         {
-            int bp = numeroBoton;
             return (sender, e) =>
             {
-                NumeroBotonPulsado = bp;
+                NumeroBotonPulsado = numeroBoton;
                 Close();
             };
         }

@@ -68,7 +68,7 @@ namespace Dalrazo.Rf
 		{
 			// While Ejecutar runs on the worker thread, ReportProgress hands the arguments to
 			// ProgressChanged on the UI thread.
-			backgroundWorker1.ReportProgress((int)e.PorcentajeProgreso, e);
+			backgroundWorker1.ReportProgress(e.PorcentajeProgreso, e);
 		}
 
 		public static bool Ejecutar(ITarea tarea, bool permitirCancelar)

@@ -27,7 +27,7 @@ namespace Dalrazo.Rf.Componentes
       /// Constructor
       /// </summary>
       internal FormularioFecha()
-         : base((System.Drawing.Image)null)
+         : base(null)
       {
          InitializeComponent();
 
@@ -59,8 +59,7 @@ namespace Dalrazo.Rf.Componentes
       /// </summary>
       public static DialogResult Abrir(ref DateTime p_fecha)
       {
-         DateTime fechaInicio = p_fecha;
-         using (var dialogo = new FormularioFecha(fechaInicio, DateTime.MinValue.Date, DateTime.MaxValue.Date))
+         using (var dialogo = new FormularioFecha(p_fecha, DateTime.MinValue.Date, DateTime.MaxValue.Date))
          {
             DialogResult respuesta = dialogo.ShowDialog();
             // Cancelling or closing the dialog leaves p_fecha unchanged.
