@@ -4,7 +4,6 @@ namespace Dalrazo.Rf.Componentes
    using System.ComponentModel;
    using System.Linq;
 
-   using GL = Dalrazo.Rf.Componentes.EANUCC128;
    using WF = System.Windows.Forms;
 
    /// <summary>
@@ -35,7 +34,7 @@ namespace Dalrazo.Rf.Componentes
       {
          base.OnValidated(e);
 
-         IdentificadorAplicacion[] idAplicacion = this.ObtenerIdentificadores();
+         this.ObtenerIdentificadores();
       }
 
       protected override void OnKeyPress(WF.KeyPressEventArgs e)
@@ -63,7 +62,7 @@ namespace Dalrazo.Rf.Componentes
 
          try
          {
-            ids = GL.ObtenerIdentificadores(codigo).Select(p_identificador => new IdentificadorAplicacion(p_identificador.Clave, p_identificador.Valor)).ToArray();
+            ids = EANUCC128.ObtenerIdentificadores(codigo).Select(p_identificador => new IdentificadorAplicacion(p_identificador.Clave, p_identificador.Valor)).ToArray();
          }
          catch
          {

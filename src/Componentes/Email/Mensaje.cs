@@ -34,9 +34,9 @@ namespace Dalrazo.Rf.Componentes.Email
 
         public Mensaje(string p_usuario, string p_password, string p_host, int p_puerto) : this(p_usuario, p_password, p_host, p_puerto, false) { }
 
-        public Mensaje(string p_usuario, string p_password, string p_host, int p_puerto, bool v_ssl) : this(p_usuario, p_password, p_host, p_puerto, v_ssl, null) { }
+        public Mensaje(string p_usuario, string p_password, string p_host, int p_puerto, bool p_ssl) : this(p_usuario, p_password, p_host, p_puerto, p_ssl, null) { }
 
-        public Mensaje(string p_usuario, string p_password, string p_host, int p_puerto, bool v_ssl, string p_dominio)
+        public Mensaje(string p_usuario, string p_password, string p_host, int p_puerto, bool p_ssl, string p_dominio)
         {
             // The domain form of the credential is used only when a domain is given.
             if (p_dominio != null)
@@ -49,7 +49,7 @@ namespace Dalrazo.Rf.Componentes.Email
             }
             host = p_host;
             puerto = p_puerto;
-            ssl = v_ssl;
+            ssl = p_ssl;
             Notificacion = NotificacionEntrega.EntregaFallida;
         }
 
