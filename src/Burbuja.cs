@@ -61,9 +61,9 @@ namespace Dalrazo.Rf
 
                     if(imagen != null)
                     {
-                        using(Bitmap bitmap_1 = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+                        using(Bitmap capaImagen = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
                         {
-                            using(Graphics g1 = Graphics.FromImage(bitmap_1))
+                            using(Graphics g1 = Graphics.FromImage(capaImagen))
                             {
                                 // Saved state keeps the smoothing and interpolation settings off
                                 // the mask drawn after Restore.
@@ -79,9 +79,9 @@ namespace Dalrazo.Rf
                                 g1.DrawImage(Componentes.IU.burbuja_mascara, target);
                             }
                             // Pixels left pure magenta after the mask is drawn become transparent.
-                            bitmap_1.MakeTransparent(Color.Magenta);
+                            capaImagen.MakeTransparent(Color.Magenta);
                             // The picture already stands at target, so the layer is drawn 1:1.
-                            g.DrawImage(bitmap_1, ClientRectangle);
+                            g.DrawImage(capaImagen, ClientRectangle);
                             // Reflection is drawn last, over the picture.
                             g.DrawImage(Componentes.IU.burbuja_reflejo, target);
                         }
