@@ -95,13 +95,13 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			CrearTipoElemento(v_modulo, p_tipoDelegado, p_tipoResultado, p_config, p_tipoElemento =>
 			CrearTipoEnumerador(p_tipos, v_modulo, p_nombreFuncion, p_tipoDelegado, p_parametros, p_tipoResultado, p_tipoElemento, p_config, p_tipoEnumerador =>
 			{
-				var v_this = new ParametroTransaccion();
+				var v_transaccion = new ParametroTransaccion();
 				// DefaultIfEmpty on an empty sequence yields exactly one element, so the argument
 				// list always starts with the transaction and is followed by the delegate's
 				// remaining parameters in declaration order. This order must match the enumerator
 				// constructor, whose fields are built from the full parameter list with the
 				// transaction at index 0.
-				var v_parametros = Enumerable.Empty<IParametro>().DefaultIfEmpty(v_this).Concat(p_especificacionMetodo.GetParameters().Skip(1).Select(p_info => Expresion.Parametro(p_info)).Cast<IParametro>()).ToArray();
+				var v_parametros = Enumerable.Empty<IParametro>().DefaultIfEmpty(v_transaccion).Concat(p_especificacionMetodo.GetParameters().Skip(1).Select(p_info => Expresion.Parametro(p_info)).Cast<IParametro>()).ToArray();
 				
 				v_metodoDinamico = new MetodoDinamico(p_especificacionMetodo, p_this => Sentencia.Return(Expresion.Instancia(p_tipoEnumerador, v_parametros)));
 			}));
@@ -297,8 +297,8 @@ namespace Dalrazo.Rf.Componentes.Bd.OleDb
 			CrearTipoElemento(v_modulo, p_tipoDelegado, p_tipoResultado, p_config, p_tipoElemento =>
 			CrearTipoEnumeradorSql(p_tipos, v_modulo, v_nombreFuncion, p_sql, p_tipoDelegado, p_parametros, p_tipoResultado, p_tipoElemento, p_tipoEnumerador =>
 			{
-				var v_this = new ParametroTransaccion();
-				var v_parametros = Enumerable.Empty<IParametro>().DefaultIfEmpty(v_this).Concat(p_especificacionMetodo.GetParameters().Skip(1).Select(p_info => Expresion.Parametro(p_info)).Cast<IParametro>()).ToArray();
+				var v_transaccion = new ParametroTransaccion();
+				var v_parametros = Enumerable.Empty<IParametro>().DefaultIfEmpty(v_transaccion).Concat(p_especificacionMetodo.GetParameters().Skip(1).Select(p_info => Expresion.Parametro(p_info)).Cast<IParametro>()).ToArray();
 				v_metodoDinamico = new MetodoDinamico(p_especificacionMetodo, p_this => Sentencia.Return(Expresion.Instancia(p_tipoEnumerador, v_parametros)));
 			}));
 

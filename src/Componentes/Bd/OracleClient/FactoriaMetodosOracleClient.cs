@@ -934,7 +934,7 @@ namespace Dalrazo.Rf.Componentes.Bd.OracleClient
 								Expresion.Llamada("Format", typeof(String),
 									Expresion.Texto(String.Format("<<< {0}()   // Tiempo transcurrido: {{0}}", p_nombreFuncion)),
 									Expresion.ComoReferencia(Expresion.Propiedad(v_crono, "Elapsed", typeof(Stopwatch))))))
-							.Luego(Sentencia.Return((IExpresion)v_resultado));
+							.Luego(Sentencia.Return(v_resultado));
 				};
 			MetodoDinamico v_metodoDinamico = new MetodoDinamico(p_metodo, v_accion);
 			#endregion
